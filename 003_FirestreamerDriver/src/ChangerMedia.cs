@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows.Forms;
+using CalnoVan;
+namespace Firestreamer.Driver
+{
+	public sealed class ChangerMedia
+	{
+		public static char EmptyBarcode
+		{
+			[return: MarshalAs(UnmanagedType.U2)]
+			get { return '-'; }
+		}
+		public static char StorageSlotElementPrefix
+		{
+			[return: MarshalAs(UnmanagedType.U2)]
+			get { return 'S'; }
+		}
+		public static char TapeDriveElementPrefix
+		{
+			[return: MarshalAs(UnmanagedType.U2)]
+			get { return 'D'; }
+		}
+		public static string MediaMapComment
+		{
+			get { return ";"; }
+		}
+		public static char MediaMapSeparator
+		{
+			[return: MarshalAs(UnmanagedType.U2)]
+			get { return '|'; }
+		}
+		public static char MediumUriOptionSeparator
+		{
+			[return: MarshalAs(UnmanagedType.U2)]
+			get { return '*'; }
+		}
+		[SuppressMessage("Microsoft.Design", "CA1056:UriPropertiesShouldNotBeStrings")]
+		public static string ReadOnlyMediumUriOption
+		{
+			get { return "RO"; }
+		}
+		[SuppressMessage("Microsoft.Design", "CA1056:UriPropertiesShouldNotBeStrings")]
+		public static string AutoCreatedMediumUriOption
+		{
+			get { return "NEW"; }
+		}
+		[SuppressMessage("Microsoft.Design", "CA1056:UriPropertiesShouldNotBeStrings")]
+		public static string FileMediaUriPrefix
+		{
+			get { return "file://"; }
+		}
+		[SuppressMessage("Microsoft.Design", "CA1056:UriPropertiesShouldNotBeStrings")]
+		public static string MediaDriveUriPrefix
+		{
+			get { return "drive://"; }
+		}
+		public static int FileMediumMinimumSizeMegabytes
+		{
+			get { return 20; }
+		}
+		public static int FileMediumMaximumSizeMegabytes
+		{
+			get { return 8388607; }
+		}
+		public static int BarcodeMaximumLength
+		{
+			get { return 36; }
+		}
+		public static int MediumUriMaximumLength
+		{
+			get { return 2000; }
+		}
+		public static ChangerElementType GetChangerElementType([MarshalAs(UnmanagedType.U2)] char prefix)
+		{
+			prefix = Char.ToUpperInvariant(prefix);
+			if (prefix.Equals(StorageSlotElementPrefix))
+			{
+				return ChangerElementType.StorageSlot;
+			}
+			else
+			{
+				return prefix.Equals(TapeDriveElementPrefix) ? ChangerElementType.TapeDrive : ChangerElementType.None;
+			}
+		}
+		/// <summary>
+		/// With defaultInvalidValues set, an unknown element type is written as a storage slot and
+		/// does not throw.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U2)]
+		public static char ToMediaMapChar(ChangerElementType value, [MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
+		{
+			switch (value)
+			{
+				case ChangerElementType.StorageSlot:
+					return StorageSlotElementPrefix;
+				case ChangerElementType.TapeDrive:
+					return TapeDriveElementPrefix;
+				default:
+					if (defaultInvalidValues)
+					{
+						return StorageSlotElementPrefix;
+					}
+					throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+						Controller.Resources.GetString("MediaMapUnknownChangerElementType"), value));
+			}
+		}
+		/// <summary>
+		/// With defaultInvalidValues set, an unknown type is written as file media and does not
+		/// throw.
+		/// </summary>
+		public static string ToMediaMapString(MediumUriType value, [MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
+		{
+			if (!value.Equals(MediumUriType.FileMedia))
+			{
+				if (value.Equals(MediumUriType.DriveMedia))
+				{
+					return MediaDriveUriPrefix;
+				}
+				if (defaultInvalidValues)
+				{
+					return FileMediaUriPrefix;
+				}
+				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+					Controller.Resources.GetString("MediaMapUnknownMediumUriType"), value));
+			}
+			return FileMediaUriPrefix;
+		}
+		/// <summary>
+		/// The reverse of ParseChangerElement: a missing number is written as "*".
+		/// </summary>
+		public static string ToMediaMapString(ChangerElement value, [MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
+		{
+			if (value == null)
+			{
+				throw new ArgumentNullException("value");
+			}
+			if (value.ElementNumber.HasValue)
+			{
+				return String.Format(CultureInfo.InvariantCulture, "{0}{1}",
+					ToMediaMapChar(value.ElementType, defaultInvalidValues),
+					value.ElementNumber);
+			}
+			else
+			{
+				return String.Format(CultureInfo.InvariantCulture, "{0}*",
+					ToMediaMapChar(value.ElementType, defaultInvalidValues));
+			}
+		}
+		/// <summary>
+		/// Accepts an 'S' or 'D' prefix in either case, followed by a decimal number or by "*" for
+		/// no number; "S12" gives slot 12 and "D*" gives a drive with no number. An empty string
+		/// throws the unknown-type error.
+		/// </summary>
+		public static ChangerElement ParseChangerElement(string value)
+		{
+			string[] strArray;
+			int num;
+			ChangerElement element = new ChangerElement();
+			if (value.Length > 0)
+			{
+				element.ElementType = ChangerMedia.GetChangerElementType(value[0]);
+			}
+			if (element.ElementType.Equals(ChangerElementType.None))
+			{
+				object[] objArray2 = new object[] { value };
+				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+					Controller.Resources.GetString("MediaMapUnknownChangerElementType"), objArray2));
+			}
+			string str = value.Substring(1);
+			if (str.Equals("*"))
+			{
+				element.ElementNumber = null;
+				return element;
+			}
+			if (!Int32.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out num))
+			{
+				strArray = new string[] { value };
+				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+					Controller.Resources.GetString("MediaMapInvalidChangerElementNumber"), strArray));
+			}
+			element.ElementNumber = num;
+			return element;
+		}
+		public static MediumUri ParseMediumUri(string value)
+		{
+			string[] strArray2;
+			int num, num2, part;
+			MediumUri mediumUri = new MediumUri();
+			num = 0;
+			part = 0;
+			do
+			{
+				string str;
+				List<string> options;
+				// Options are split on every '*', so a medium name cannot itself contain '*'.
+				num2 = value.IndexOf(MediumUriOptionSeparator, num);
+				if (num2 < 0)
+				{
+					str = value.Substring(num);
+					num = -1;
+				}
+				else
+				{
+					str = value.Substring(num, num2 - num);
+					num = num2 + 1;
+				}
+				str = str.Trim();
+				options = null;
+				if (part == 0)
+				{
+					if (str.StartsWith(FileMediaUriPrefix, StringComparison.OrdinalIgnoreCase))
+					{
+						mediumUri.MediumUriType = MediumUriType.FileMedia;
+						string fileMediaUriPrefix = FileMediaUriPrefix;
+						mediumUri.MediumName = str.Substring(fileMediaUriPrefix.Length);
+					}
+					else
+					{
+						if (!str.StartsWith(MediaDriveUriPrefix, StringComparison.OrdinalIgnoreCase))
+						{
+							strArray2 = new string[] { value };
+							throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+								Controller.Resources.GetString("MediaMapUnknownMediumUriType"), strArray2));
+						}
+						mediumUri.MediumUriType = MediumUriType.DriveMedia;
+						string mediaDriveUriPrefix = MediaDriveUriPrefix;
+						mediumUri.MediumName = str.Substring(mediaDriveUriPrefix.Length);
+					}
+				}
+				else
+				{
+					// A new list is made for each part, so options are applied one at a time as
+					// they are met; a later size number replaces an earlier one.
+					if (options == null)
+					{
+						options = new List<string>();
+					}
+					options.Add(str);
+				}
+				if (options != null)
+				{
+					ParseMediumUriOptions(mediumUri, options);
+				}
+				part++;
+			}
+			while (num >= 0);
+			return mediumUri;
+		}
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool IsBarcodeChar([MarshalAs(UnmanagedType.U2)] char value)
+		{
+			// The subtraction wraps below zero to a large unsigned value, so one unsigned
+			// comparison per range checks both bounds: 'A'..'Z' and '0'..'9', plus underscore;
+			// lowercase letters are rejected.
+			return (((ushort)((value - 'A') % 65536)) <= 25) || ((((ushort)((value - '0') % 65536)) <= 9) || (value == '_'));
+		}
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool IsBarcodeValid(string value)
+		{
+			int num;
+			int length;
+			if (value == null)
+			{
+				return false;
+			}
+			length = value.Length;
+			// 0x24 is 36, the same limit as BarcodeMaximumLength; an empty string is not a valid
+			// barcode.
+			if ((length == 0) || (length > 0x24))
+			{
+				return false;
+			}
+			// Barcodes beginning with "CLN" are refused even when every character is valid, and
+			// the check is case-sensitive.
+			if (value.StartsWith("CLN", StringComparison.Ordinal))
+			{
+				return false;
+			}
+			for (num = 0; num < length; num++)
+			{
+				if (!ChangerMedia.IsBarcodeChar(value[num]))
+				{
+					return false;
+				}
+			}
+			return true;
+		} // IsBarcodeValid
+		/// <summary>
+		/// Rewrites the text box in place: characters are upper-cased, invalid ones are removed,
+		/// the length is capped and the caret is kept near the user's edit.
+		/// </summary>
+		public static void EnsureValidBarcode(TextBoxBase textBox, [MarshalAs(UnmanagedType.U1)] bool allowForcedEmptyBarcode)
+		{
+			char[] array;
+			int num, num2, num3, num4;
+			int selectionStart = textBox.SelectionStart;
+			string str = textBox.Text;
+			array = new char[str.Length];
+			num = 0;
+			bool flag = false;
+			for (num4 = 0; num4 < str.Length; num4++)
+			{
+				num2 = Char.ToUpperInvariant(str[num4]);
+				// A leading '-' is kept only as the first character, and once it is kept every
+				// later character is dropped, so the field can hold only the empty-barcode marker.
+				if (allowForcedEmptyBarcode && ((num4 == 0) && (num2 == '-')))
+				{
+					flag = true;
+					array[num++] = '-';
+				}
+				else if (!flag && ChangerMedia.IsBarcodeChar((char)num2))
+				{
+					array[num++] = (char)num2;
+				}
+				else if (selectionStart > num)
+				{
+					selectionStart--;
+				}
+			}
+			// Text is cut to 36 characters only after filtering, so invalid characters never take
+			// up room in the limit.
+			num3 = num;
+			if (num3 > 0x24)
+			{
+				num3 = 0x24;
+			}
+			textBox.Text = new string(array, 0, num3);
+			// The caret is clamped because truncation can leave it past the end of the new text.
+			if (selectionStart > num3)
+			{
+				selectionStart = num3;
+			}
+			textBox.SelectionStart = selectionStart;
+			textBox.SelectionLength = 0;
+		} // EnsureValidBarcode
+		private ChangerMedia() {}
+		/// <summary>
+		/// "RO" and "NEW" set flags (case-insensitive), an empty option is ignored, and any other
+		/// option must be an integer, which becomes the maximum size in megabytes; the range is not
+		/// checked here.
+		/// </summary>
+		private static void ParseMediumUriOptions(MediumUri mediumUri, List<string> options)
+		{
+			string[] strArray;
+			string str;
+			int num, num2;
+			for (num = 0; num < options.Count; num++)
+			{
+				str = options[num];
+				if (str.Equals(ReadOnlyMediumUriOption, StringComparison.OrdinalIgnoreCase))
+				{
+					mediumUri.ReadOnlyMedium = true;
+				}
+				else if (str.Equals(AutoCreatedMediumUriOption, StringComparison.OrdinalIgnoreCase))
+				{
+					mediumUri.AutoCreatedMedium = true;
+				}
+				else if (str.Length > 0)
+				{
+					if (!Int32.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out num2))
+					{
+						strArray = new string[] { str };
+						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+							Controller.Resources.GetString("MediaMapUnknownMediumUriOption"), strArray));
+					}
+					mediumUri.MediumMaximumSizeMegabytes = num2;
+				}
+			}
+		} // ParseMediumUriOptions
+	} // ChangerMedia
+} // namespace Firestreamer.Driver

@@ -1,0 +1,471 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using CalnoVan;
+
+namespace Firestreamer.Driver
+{
+	public class MediaMapEntry
+	{
+		private ChangerElement element;
+		private MediumUri mediumUri;
+		private string barcode;
+		private MediumId mediumId;
+
+		/// <summary>
+		/// Line format is element|barcode|medium URI|hex medium id. The id field may be left out,
+		/// but at least three fields are required. A field after the id must begin with ';', and
+		/// that comment ends the parse.
+		/// </summary>
+		public MediaMapEntry(string line)
+		{
+			string[] strArray2;
+			string[] strArray7;
+			string[] strArray8;
+			int num, num2, fieldIndex;
+			if (line == null)
+			{
+				throw new ArgumentNullException("line");
+			}
+			line = line.Trim();
+			num = 0;
+			fieldIndex = 0;
+			do
+			{
+				string str;
+				num2 = line.IndexOf(ChangerMedia.MediaMapSeparator, num);
+				if (num2 < 0)
+				{
+					str = line.Substring(num);
+					num = -1;
+				}
+				else
+				{
+					str = line.Substring(num, (num2 - num));
+					num = num2 + 1;
+				}
+				str = str.Trim();
+				if (fieldIndex == 0)
+				{
+					element = ChangerMedia.ParseChangerElement(str);
+				}
+				else if (fieldIndex == 1)
+				{
+					barcode = str;
+				}
+				else if (fieldIndex == 2)
+				{
+					mediumUri = ChangerMedia.ParseMediumUri(str);
+				}
+				else
+				{
+					int num3;
+					if (fieldIndex != 3)
+					{
+						string comment = ChangerMedia.MediaMapComment;
+						if (str.StartsWith(comment, StringComparison.OrdinalIgnoreCase))
+						{
+							break;
+						}
+						strArray7 = new string[] { str };
+						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+							Controller.Resources.GetString("MediaMapUnknownLineField"), strArray7));
+					}
+					// The medium id is parsed as hex without a "0x" prefix, so "1A" gives 26.
+					if (!Int32.TryParse(str, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out num3))
+					{
+						strArray2 = new string[] { str };
+						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+							Controller.Resources.GetString("MediaMapInvalidMediumId"), strArray2));
+					}
+					mediumId = new MediumId(num3);
+				}
+				fieldIndex++;
+			}
+			while (num >= 0);
+			// fieldIndex counts the fields consumed, so fewer than three means the element,
+			// barcode or URI field is missing.
+			if (fieldIndex < 3)
+			{
+				strArray8 = new string[] { Strings.LeftEllipsis(line, 30) };
+				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
+					Controller.Resources.GetString("MediaMapIncorrectNumberOfLineFields"), strArray8));
+			}
+		} // Constructor(string line)
+
+		public MediaMapEntry()
+		{
+			element = new ChangerElement();
+			mediumUri = new MediumUri();
+			string empty = String.Empty;
+			barcode = empty;
+		} // Constructor()
+
+		public ChangerElement ChangerElement
+		{
+			get { return element; }
+			set { element = value; }
+		} // ChangerElement
+
+		public ChangerElementType ChangerElementType
+		{
+			get { return element.ElementType; }
+			set { element.ElementType = value; }
+		} // ChangerElementType
+
+		public int? ChangerElementNumber
+		{
+			get { return element.ElementNumber; }
+			set { element.ElementNumber = value; }
+		} // ChangerElementNumber
+
+		public MediumUri MediumUri
+		{
+			get { return mediumUri; }
+			set { mediumUri = value; }
+		} // MediumUri
+
+		public MediumUriType MediumUriType
+		{
+			get { return mediumUri.MediumUriType; }
+			set { mediumUri.MediumUriType = value; }
+		} // MediumUriType
+
+		public string MediumName
+		{
+			get { return mediumUri.MediumName; }
+			set { mediumUri.MediumName = Strings.SafeStringTrim(value); }
+		} // MediumName
+
+		public bool ReadOnlyMedium
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get { return mediumUri.ReadOnlyMedium; }
+			[param: MarshalAs(UnmanagedType.U1)]
+			set { mediumUri.ReadOnlyMedium = value; }
+		} // ReadOnlyMedium
+
+		public bool AutoCreatedMedium
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get { return mediumUri.AutoCreatedMedium; }
+			[param: MarshalAs(UnmanagedType.U1)]
+			set { mediumUri.AutoCreatedMedium = value; }
+		} // AutoCreatedMedium
+
+		public int? MediumMaximumSizeMegabytes
+		{
+			get { return mediumUri.MediumMaximumSizeMegabytes; }
+			set { mediumUri.MediumMaximumSizeMegabytes = value; }
+		} // MediumMaximumSizeMegabytes
+
+		/// <summary>
+		/// Sizes below the 20 MB minimum are shown as the minimum. A size at or above the maximum
+		/// shows as blank, and so does a missing size or a drive medium. The value is in megabytes,
+		/// so 100 is formatted from 104857600 bytes.
+		/// </summary>
+		public string DisplayMaximumSizeMegabytes
+		{
+			get
+			{
+				if (mediumUri.MediumUriType.Equals(MediumUriType.FileMedia))
+				{
+					if (mediumUri.MediumMaximumSizeMegabytes.HasValue)
+					{
+						long mediumMaximumSizeMegabytes = mediumUri.MediumMaximumSizeMegabytes.Value;
+						if (mediumMaximumSizeMegabytes < ChangerMedia.FileMediumMinimumSizeMegabytes)
+						{
+							mediumMaximumSizeMegabytes = ChangerMedia.FileMediumMinimumSizeMegabytes;
+						}
+						else if (mediumMaximumSizeMegabytes >= ChangerMedia.FileMediumMaximumSizeMegabytes)
+						{
+							return String.Empty;
+						}
+						return Win32Api.StrFormatByteSize(mediumMaximumSizeMegabytes * 1048576L);
+					}
+				}
+				return String.Empty;
+			} // get
+		} // DisplayMaximumSizeMegabytes
+
+		public string MediumBarcode
+		{
+			get { return barcode; }
+			set { barcode = value; }
+		} // MediumBarcode
+
+		public MediumId MediumId
+		{
+			get { return mediumId; }
+			set { mediumId = value; }
+		} // MediumId
+
+		/// <summary>
+		/// The medium id is not written back, so a line read with an id field loses it when it is
+		/// written out again.
+		/// </summary>
+		public string ToMediaMapString([MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
+		{
+			StringBuilder str = new StringBuilder();
+			ChangerElement element = this.element;
+			str.Append(ChangerMedia.ToMediaMapString(element, defaultInvalidValues));
+			str.Append(ChangerMedia.MediaMapSeparator);
+			str.Append(barcode);
+			str.Append(ChangerMedia.MediaMapSeparator);
+			MediumUri mediumUri = this.mediumUri;
+			str.Append(mediumUri.ToMediaMapString(defaultInvalidValues));
+			return str.ToString();
+		}
+
+		/// <summary>
+		/// Each failed check adds one line to the result, so an empty string means the entry passed
+		/// every check.
+		/// </summary>
+		public string Validate(int libraryNumber, ChangerConfiguration changerConfiguration)
+		{
+			// In development mode, library 0 is checked against the dummy configuration as library
+			// 1.
+			if ((libraryNumber == 0) && Controller.DevelopmentMode)
+			{
+				libraryNumber = 1;
+				changerConfiguration = ChangerConfiguration.Dummy;
+			}
+			StringBuilder str = new StringBuilder();
+			string str2 = ValidateChangerElementType();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateChangerElementNumber(libraryNumber, changerConfiguration);
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateMediumUriType();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateMediumName();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateAutoCreatedMedium();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateMediumMaximumSize();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			str2 = ValidateMediumBarcode();
+			if (str2 != null)
+			{
+				str.AppendLine(str2);
+			}
+			return str.ToString();
+		} // Validate
+
+		public string ValidateChangerElementType()
+		{
+			ChangerElement element = this.element;
+			switch (element.ElementType)
+			{
+				case ChangerElementType.StorageSlot:
+				case ChangerElementType.TapeDrive:
+					return null;
+			}
+			object[] args = new object[] { element.ElementType };
+			return String.Format(CultureInfo.CurrentCulture,
+				Controller.Resources.GetString("MediaMapEntryValidateUnknownChangerElementType"), args);
+		} // ValidateChangerElementType
+
+		public string ValidateChangerElementNumber(int libraryNumber, ChangerConfiguration changerConfiguration)
+		{
+			int num;
+			string str;
+			// A "*" element number, or an element of type None, passes; only a concrete number is
+			// checked against the range 1..count of the library.
+			if (!element.ElementNumber.HasValue)
+			{
+				return null;
+			}
+			switch (element.ElementType)
+			{
+				case ChangerElementType.None:
+					return null;
+				case ChangerElementType.StorageSlot:
+					num = changerConfiguration.GetStorageSlotCount(libraryNumber);
+					str = "MediaMapEntryValidateStorageSlotNumber";
+					break;
+				case ChangerElementType.TapeDrive:
+					num = changerConfiguration.GetTapeDriveCount(libraryNumber);
+					str = "MediaMapEntryValidateTapeDriveNumber";
+					break;
+				default:
+					throw new NotImplementedException();
+			}
+			if ((element.ElementNumber >= 1) && (element.ElementNumber <= num))
+			{
+				return null;
+			}
+			object[] args = new object[] { 1, num };
+			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString(str), args);
+		} // ValidateChangerElementNumber
+
+		[SuppressMessage("Microsoft.Design", "CA1055:UriReturnValuesShouldNotBeStrings")]
+		public string ValidateMediumUriType()
+		{
+			MediumUri mediumUri = this.mediumUri;
+			switch (mediumUri.MediumUriType)
+			{
+				case MediumUriType.FileMedia:
+				case MediumUriType.DriveMedia:
+					return null;
+			}
+			object[] args = new object[] { mediumUri.MediumUriType };
+			return String.Format(CultureInfo.CurrentCulture,
+				Controller.Resources.GetString("MediaMapEntryValidateUnknownMediumUriType"), args);
+		} // ValidateMediumUriType
+
+		public string ValidateMediumName()
+		{
+			string key;
+			MediumUri mediumUri = this.mediumUri;
+			switch (mediumUri.MediumUriType)
+			{
+				case MediumUriType.None:
+					return null;
+
+				case MediumUriType.FileMedia:
+					// A file medium needs an absolute path, and its file name up to the first dot
+					// must be a valid barcode, so "C:\\v\\ABC1.x.img" is checked as "ABC1". Path
+					// errors are treated as invalid names.
+					if (!Strings.IsEmpty(mediumUri.MediumName) && !Win32Api.PathIsRelative(this.mediumUri.MediumName))
+					{
+						try
+						{
+							string str = Path.GetFileNameWithoutExtension(this.mediumUri.MediumName).ToUpper(CultureInfo.CurrentCulture);
+							int num = str.IndexOf('.');
+							if (num >= 0)
+							{
+								str = str.Substring(0, num);
+							}
+							if (!Strings.IsEmpty(str) && ChangerMedia.IsBarcodeValid(str))
+							{
+								return null;
+							}
+						}
+						catch (ArgumentException)
+						{
+						}
+					}
+					key = "MediaMapEntryValidateFileMediumName";
+					break;
+
+				case MediumUriType.DriveMedia:
+					// A drive name is accepted if it is longer than 3 characters, or if it has
+					// exactly 2 characters and starts with a drive letter, as in "E:".
+					if (!Strings.IsEmpty(mediumUri.MediumName) && (this.mediumUri.MediumName.Length > 3))
+					{
+						return null;
+					}
+					if ((this.mediumUri.MediumName.Length == 2) && this.mediumUri.MediumName.StartsWithDriveLetter())
+					{
+						return null;
+					}
+					key = "MediaMapEntryValidateDriveMediumName";
+					break;
+
+				default:
+					throw new NotImplementedException();
+			} // switch
+
+			return String.Format(CultureInfo.CurrentCulture,
+					Controller.Resources.GetString(key));
+		} // ValidateMediumName
+
+		public string ValidateAutoCreatedMedium()
+		{
+			MediumUri mediumUri = this.mediumUri;
+			if (!mediumUri.AutoCreatedMedium)
+			{
+				return null;
+			}
+			switch (mediumUri.MediumUriType)
+			{
+				case MediumUriType.None:
+				case MediumUriType.FileMedia:
+					return null;
+
+				case MediumUriType.DriveMedia:
+					{
+						object[] args = new object[0];
+						return String.Format(CultureInfo.CurrentCulture,
+							Controller.Resources.GetString("MediaMapEntryValidateAutoCreatedMedium"), args);
+					}
+			}
+			throw new NotImplementedException();
+		} // ValidateAutoCreatedMedium
+
+		public string ValidateMediumMaximumSize()
+		{
+			int? nullable;
+			MediumUri mediumUri = this.mediumUri;
+			if (!mediumUri.MediumMaximumSizeMegabytes.HasValue)
+			{
+				return null;
+			}
+			switch (mediumUri.MediumUriType)
+			{
+				case MediumUriType.None:
+					return null;
+
+				case MediumUriType.FileMedia:
+					if (mediumUri.MediumMaximumSizeMegabytes >= ChangerMedia.FileMediumMinimumSizeMegabytes)
+					{
+						nullable = mediumUri.MediumMaximumSizeMegabytes;
+						if (nullable.Value <= ChangerMedia.FileMediumMaximumSizeMegabytes)
+						{
+							return null;
+						}
+					}
+					// The numbers shown in the message are the file-size limits, 20 and 8388607
+					// MB.
+					object[] args = new object[] { 20, 0x7fffff };
+					return String.Format(CultureInfo.CurrentCulture,
+						Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeRange"), args);
+
+				case MediumUriType.DriveMedia:
+					{
+						object[] objArray2 = new object[0];
+						return String.Format(CultureInfo.CurrentCulture,
+							Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeNotApplicable"), objArray2);
+					}
+			}
+			throw new NotImplementedException();
+		} // ValidateMediumMaximumSize
+
+		public string ValidateMediumBarcode()
+		{
+			if (Strings.IsEmpty(barcode))
+			{
+				return null;
+			}
+			// A lone '-' is the empty-barcode marker and is accepted; an empty barcode is accepted
+			// too.
+			if (((barcode.Length == 1) && (barcode[0] == '-')) || ChangerMedia.IsBarcodeValid(barcode))
+			{
+				return null;
+			}
+			object[] args = new object[0];
+			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString("MediaMapEntryValidateBarcode"), args);
+		} // ValidateMediumBarcode
+	} // MediaMapEntry
+} // namespace Firestreamer.Driver
