@@ -8,7 +8,7 @@ namespace CalnoVan.Win32
         None = 0,
         Owner = 0x00000001,
         Group = 0x00000002,
-        Dacl = 0x00000004,
+        DaclSecurityInformation = 0x00000004,
         Sacl = 0x00000008,
         Label = 0x00000010,
         UnprotectedSacl = 0x10000000,
@@ -80,7 +80,19 @@ namespace CalnoVan.Win32
         IODevice = 1117,// 0x0000045D
         EndOfMediaOverflow = 1129,// 0x00000469
         DeviceReinitializationNeeded = 1164,// 0x0000048C
+        ConnectionUnavail = 1201,// 0x000004B1
         AlreadyInitialized = 1247,// 0x000004DF
         NotConnected = 2250// 0x000008CA
+    }
+
+    /// <summary>
+    /// SYSTEM_INFO.wProcessorArchitecture: 16 bits wide, as the native record is.
+    /// </summary>
+    public enum ProcessorArchitecture : ushort
+    {
+        Intel = 0,
+        Arm = 5,
+        Amd64 = 9,
+        Arm64 = 12
     }
 }

@@ -449,7 +449,7 @@ namespace Firestreamer.Controls
 			// TimestampColumn
 			// 
 			this.TimestampColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells;
-			this.TimestampColumn.DataPropertyName = "Timestamp";
+			this.TimestampColumn.DataPropertyName = "TimestampUtc";
 			timestampCellStyle.Format = "G";
 			timestampCellStyle.NullValue = null;
 			this.TimestampColumn.DefaultCellStyle = timestampCellStyle;
@@ -540,7 +540,7 @@ namespace Firestreamer.Controls
 			// 
 			// dataGridViewTextBoxColumn1
 			// 
-			this.dataGridViewTextBoxColumn1.DataPropertyName = "Timestamp";
+			this.dataGridViewTextBoxColumn1.DataPropertyName = "TimestampUtc";
 			resources.ApplyResources(this.dataGridViewTextBoxColumn1, "dataGridViewTextBoxColumn1");
 			this.dataGridViewTextBoxColumn1.Name = "dataGridViewTextBoxColumn1";
 			this.dataGridViewTextBoxColumn1.ReadOnly = true;

@@ -277,8 +277,8 @@ namespace Firestreamer.Controls
             }
             else
             {
-                mediaMapEntry.ChangerElementType = ChangerElementType.Primary;
-                mediaMapEntry.MediumUriType = MediumUriType.File;
+                mediaMapEntry.ChangerElementType = ChangerElementType.StorageSlot;
+                mediaMapEntry.MediumUriType = MediumUriType.FileMedia;
                 mediaMapEntry.MediumMaximumSizeMegabytes = null;
             }
             mediaMapEntry.ChangerElementNumber = null;

@@ -445,7 +445,7 @@ namespace Firestreamer.Controls
 			mme.ChangerElement.ElementType = ChangerElementType.StorageSlot;
 			// A null element number leaves the slot unassigned for the library to choose.
 			mme.ChangerElement.ElementNumber = null;
-			mme.MediumUriType = MediumUriType.File;
+			mme.MediumUriType = MediumUriType.FileMedia;
 			mme.MediumName = e.FullFileName;
 			this.MediaMapControl.BindingSource.Add(mme);
 		}
@@ -490,7 +490,7 @@ namespace Firestreamer.Controls
 				mm = new MediaMapEntry();
 				mm.ChangerElementType = ChangerElementType.StorageSlot;
 				mm.ChangerElementNumber = null;
-				mm.MediumUriType = MediumUriType.File;
+				mm.MediumUriType = MediumUriType.FileMedia;
 				mm.MediumName = path;
 				// The dialog's read-only checkbox applies to every file selected at once.
 				mm.ReadOnlyMedium = fd.ReadOnlyChecked;
@@ -514,7 +514,7 @@ namespace Firestreamer.Controls
 				MediaMapEntry mm = new MediaMapEntry();
 				mm.ChangerElementType = ChangerElementType.StorageSlot;
 				mm.ChangerElementNumber = null;
-				mm.MediumUriType = MediumUriType.DriveId;
+				mm.MediumUriType = MediumUriType.DriveMedia;
 				mm.MediumName = dmi.AccessName;
 				mm.ReadOnlyMedium = false;
 				this.MediaMapControl.BindingSource.Add(mm);

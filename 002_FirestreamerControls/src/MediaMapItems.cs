@@ -90,7 +90,7 @@ namespace Firestreamer.Controls
             dataSource.Add(item);
 
             item = new MediumUriTypeItem();
-            item.Value = MediumUriType.MediaDrive;
+            item.Value = MediumUriType.DriveMedia;
             item.DisplayName = Resources.MediumUriTypeMediaDrive;
             dataSource.Add(item);
             

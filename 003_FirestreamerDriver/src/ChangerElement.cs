@@ -21,7 +21,7 @@ namespace Firestreamer.Driver
         public ChangerElement()
         {
             // Starts as Unknown until a caller sets the type.
-            m_ElementType = ChangerElementType.Unknown;
+            m_ElementType = ChangerElementType.None;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Firestreamer.Driver
   } // class DeviceEventAttribute
  
  
-	public abstract class DeviceEvent
+	public abstract partial class DeviceEvent
 	{
     public System.ValueType TimestampUtc
     {
@@ -72,7 +72,7 @@ namespace Firestreamer.Driver
         // With no explicit Severity, the Id prefix decides: 'M' means Info, 'W' means Warning, and
         // any other prefix or an empty Id means Error. For example, "W004" is a Warning and "E001"
         // is an Error.
-        return (id.Length > 0 ?(id[0] == 'M' ? DeviceEventSeverity.Info :
+        return (id.Length > 0 ?(id[0] == 'M' ? DeviceEventSeverity.Information :
                             ((id[0] == 'W') ? DeviceEventSeverity.Warning :
                                               DeviceEventSeverity.Error)) :
             DeviceEventSeverity.Error);
@@ -160,7 +160,7 @@ namespace Firestreamer.Driver
         {
           case DeviceEventSeverity.Warning:
             return res + 20000;
-          case DeviceEventSeverity.Info:
+          case DeviceEventSeverity.Information:
           case DeviceEventSeverity.Success:
           case DeviceEventSeverity.Verbose:
           case DeviceEventSeverity.NoEvent:
@@ -182,7 +182,7 @@ namespace Firestreamer.Driver
         {
           case DeviceEventSeverity.Warning:
             return EventLogEntryType.Warning;
-          case DeviceEventSeverity.Info:
+          case DeviceEventSeverity.Information:
           case DeviceEventSeverity.Success:
           case DeviceEventSeverity.Verbose:
           case DeviceEventSeverity.NoEvent:
@@ -268,7 +268,7 @@ namespace Firestreamer.Driver
             return ms_EventSeverityIcons[1];
           case DeviceEventSeverity.Warning:
             return ms_EventSeverityIcons[2];
-          case DeviceEventSeverity.Info:
+          case DeviceEventSeverity.Information:
           case DeviceEventSeverity.Verbose:
           case DeviceEventSeverity.NoEvent:
             return ms_EventSeverityIcons[0];
@@ -393,7 +393,7 @@ namespace Firestreamer.Driver
   } // class BaseDeviceEventString2NTStatus
  
  
-  public abstract class BaseEventMediaDriveError : DeviceEvent
+  public abstract partial class BaseEventMediaDriveError : DeviceEvent
   {
     public String MediaDriveError
     {

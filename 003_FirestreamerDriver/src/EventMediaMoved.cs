@@ -7,7 +7,7 @@ namespace Firestreamer.Driver
 	/// with the destination.
 	/// </summary>
 	[DeviceEvent(Severity = DeviceEventSeverity.Internal)]
-	public sealed class EventMediaMoved : DeviceEvent
+	public sealed partial class EventMediaMoved : DeviceEvent
 	{
 		private MediumId[] _MediaIds;
 		private ChangerElement[] _ChangerElements;

@@ -6,7 +6,7 @@ namespace Firestreamer.Driver
 	/// Internal event with no id; it exposes which medium had its Volume Id changed.
 	/// </summary>
 	[DeviceEvent(Severity = DeviceEventSeverity.Internal)]
-	public sealed class EventMediumVolumeIdChanged : DeviceEvent
+	public sealed partial class EventMediumVolumeIdChanged : DeviceEvent
 	{
 		private MediumId _MediumId;
 		/// <summary>

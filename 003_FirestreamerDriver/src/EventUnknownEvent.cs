@@ -7,7 +7,7 @@ namespace Firestreamer.Driver
    // Not yet recognized by this host application version.
    //
    [DeviceEvent( Severity = DeviceEventSeverity.Warning )]
-   public class EventUnknownEvent : DeviceEvent
+   public partial class EventUnknownEvent : DeviceEvent
    {
       /// <summary>
       /// Raw fixed-size payload of an event this version cannot decode, kept so it can still be

@@ -38,6 +38,18 @@ namespace Firestreamer.Driver
         }
 
         /// <summary>
+        /// Returns the serial number of the media map load that gave out this identifier (the high
+        /// 16 bits).
+        /// </summary>
+        public int MediaMapSerialNumber
+        {
+            get
+            {
+                return _MediumId >> 16;
+            }
+        }
+
+        /// <summary>
         /// Returns True if this medium identifier refers to a valid medium.
         /// </summary>
         public bool Valid

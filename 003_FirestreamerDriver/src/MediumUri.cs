@@ -25,7 +25,7 @@ namespace Firestreamer.Driver
             // Starts empty rather than null so ToMediaMapString can append the name without a
             // check.
             _MediumName = string.Empty;
-            _MediumUriType = MediumUriType.Unknown;
+            _MediumUriType = MediumUriType.None;
         }
 
         /// <summary>

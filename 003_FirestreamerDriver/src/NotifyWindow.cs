@@ -50,8 +50,9 @@ namespace Firestreamer.Driver
          // still tied to a window that is gone.
          UnregisterDeviceHandleNotification();
          UnregisterInterfaceNotification();
+         // The window belongs to its thread, so it is closed there; WM_DESTROY then stops the pump.
          if ( IsHandleValid )
-            DestroyHandle();
+            CloseWindow();
 
          if ( m_ThreadStartedEvent != null )
          {
@@ -63,10 +64,8 @@ namespace Firestreamer.Driver
          Thread thread = m_Thread;
          if ( thread != null && thread.IsAlive )
          {
-            // ExitThread only asks the pump to stop; Join then blocks until ThreadProc has
-            // actually returned, so the context below is not disposed while the pump is still
-            // using it.
-            m_ApplicationContext.ExitThread();
+            // Join blocks until ThreadProc has actually returned, so the context below is not
+            // disposed while the pump is still using it.
             m_Thread.Join();
             // After this point, we know for certain that the message pump thread exited.
             m_Thread = null;
@@ -184,6 +183,11 @@ namespace Firestreamer.Driver
                m.Result = new IntPtr( 0 );
             }
             break;
+
+            // Request from Dispose to close the window on its own thread.
+            case ( Int32 ) c_uiWmCloseWindow:
+               this.DestroyWindow();
+               break;
 
             //
             // Unhandled events are to be passed along to the default window procedure.

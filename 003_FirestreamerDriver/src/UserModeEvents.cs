@@ -176,7 +176,7 @@ namespace Firestreamer.Driver
     // this is a test event, so not needed externally
     #pragma warning disable 1591
 
-    [DeviceEvent(Severity = DeviceEventSeverity.Info)]
+    [DeviceEvent(Severity = DeviceEventSeverity.Information)]
     public class EventUserModeTestMessage : BaseUserModeEvent
     {
         /// <summary>

@@ -21,6 +21,13 @@ namespace Firestreamer.Driver
         private short m_usVerL1;
         private short m_usVerL2;
 
+        internal Version(short versionMajor, short versionMinorHigh, short versionMinorLow)
+        {
+            m_usVerH = versionMajor;
+            m_usVerL1 = versionMinorHigh;
+            m_usVerL2 = versionMinorLow;
+        }
+
         /// <summary>
         /// The major version.
         /// </summary>

@@ -265,6 +265,29 @@ namespace Firestreamer.MmcSnapIn
 		}
 
 		/// <summary>
+		/// Runs on the snap-in thread, as its twin above: the scope nodes are notified first, then
+		/// the subscribers (the view controls and the activity binding source).
+		/// </summary>
+		void Controller_DeviceEventReceivedSync(object sender,
+			DeviceEventReceivedEventArgs e)
+		{
+			try
+			{
+				ScopeNodeBase.DeviceNotifyScopeNodes(RootNode, sender, e);
+
+				if (DeviceEventReceived != null)
+				{
+					DeviceEventReceived(sender, e);
+				}
+			}
+			catch (Exception ex)
+			{
+				DisplayUnexpectedError(ex);
+				throw;
+			}
+		}
+
+		/// <summary>
 		/// Media and current-state nodes are built up front but attached only while the device is
 		/// accessible; the activity node is always present.
 		/// </summary>

@@ -40,7 +40,7 @@ namespace Firestreamer.MmcSnapIn
             this._LoadFromFileAction = new Action(
                 Resources.MediaViewLoadFromFileActionName,
                 Resources.MediaViewLoadFromFileActionDescription,
-                (int) ResourceImageType.ExpandedFilesFolderClosed,
+                (int) ResourceImageIndex.Open,
                 /* templateIndex: */ 1000);
 
             this._LoadFromFileAction.Triggered += new Action.ActionEventHandler(this.LoadFromFileAction_Triggered);
@@ -49,7 +49,7 @@ namespace Firestreamer.MmcSnapIn
             this._UnloadAction = new Action(
                 Resources.MediaViewUnloadActionName,
                 Resources.MediaViewUnloadActionDescription,
-                (int) ResourceImageType.None,
+                (int) ResourceImageIndex.MediaUnload,
                 /* templateIndex: */ 1200);
 
             this._UnloadAction.Triggered += new Action.ActionEventHandler(this.UnloadAction_Triggered);
@@ -58,7 +58,7 @@ namespace Firestreamer.MmcSnapIn
             this._EditAction = new Action(
                 Resources.MediaViewEditActionName,
                 Resources.MediaViewEditActionDescription,
-                (int) ResourceImageType.None,
+                (int) ResourceImageIndex.Edit,
                 /* templateIndex: */ 800);
 
             this._EditAction.Triggered += new Action.ActionEventHandler(this.EditAction_Triggered);

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Firestreamer.Driver;
+
+namespace Firestreamer.Tests.Driver
+{
+	/// <summary>
+	/// A controller connected to a stand-in device in a fresh state folder, with the events it raised.
+	/// </summary>
+	public sealed class DeviceFixture : IDisposable
+	{
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "fs-driver-tests-" + Guid.NewGuid().ToString("N"));
+		public readonly Controller Controller = new Controller();
+		public readonly List<DeviceEvent> Events = new List<DeviceEvent>();
+		public readonly List<bool> StateChanges = new List<bool>();
+
+		public DeviceFixture()
+		{
+			Directory.CreateDirectory(Folder);
+			Environment.SetEnvironmentVariable("FIRESTREAMER_DEVICE_DIR", Folder);
+			Controller.DeviceEventReceived += (s, e) => { lock(Events) Events.Add(e.DeviceEvent); };
+			Controller.DeviceStateChanged += (s, e) => { lock(Events) StateChanges.Add(e.DeviceArrived); };
+			Controller.ConnectWithTimeout(10);
+		}
+
+		public string WriteFile(string name, string text)
+		{
+			string file = Path.Combine(Folder, name);
+			File.WriteAllText(file, text);
+			return file;
+		}
+
+		/// <summary>
+		/// Waits for the first event after the given count that matches.
+		/// </summary>
+		public T WaitForEvent<T>(int after, Func<T, bool> match = null) where T : DeviceEvent
+		{
+			for(int n = 0; n < 100; ++n)
+			{
+				lock(Events)
+					for(int i = after; i < Events.Count; ++i)
+						if(Events[i] is T && (match == null || match((T)Events[i])))
+							return (T)Events[i];
+				Thread.Sleep(50);
+			}
+			throw new TimeoutException("no " + typeof(T).Name);
+		}
+
+		public int EventCount { get { lock(Events) return Events.Count; } }
+
+		/// <summary>
+		/// Runs the stand-in device's request command (stubs/FirestreamerDevice/devicectl).
+		/// </summary>
+		public string DeviceControl(string arguments)
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while(!File.Exists(Path.Combine(dir, "stubs/FirestreamerDevice/devicectl")))
+				dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+			ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(dir, "stubs/FirestreamerDevice/devicectl") + " " + arguments);
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			start.EnvironmentVariables["FIRESTREAMER_DEVICE_DIR"] = Folder;
+			using(Process process = Process.Start(start))
+			{
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				return output.Trim();
+			}
+		}
+
+		public void Dispose()
+		{
+			Controller.Dispose();
+			try { Directory.Delete(Folder, true); } catch(IOException) { }
+		}
+	}
+}
