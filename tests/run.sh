@@ -3,12 +3,12 @@
 set -eo pipefail
 root="$(cd "$(dirname "$0")/.." && pwd)"
 cd "$root"
-dotnet build Firestreamer.slnx -nologo -v q
+dotnet build Firestreamer.slnx -nologo -v q -clp:ErrorsOnly
 runner="$(dotnet msbuild tests/Tests.csproj -nologo -t:PrintRunnerPath | tail -1 | xargs)/tools/net48/xunit.console.exe"
 log="$(mktemp)"
 export FIRESTREAMER_DEVICE_DIR="$(mktemp -d)"
 set +e
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/Firestreamer.Tests.dll -parallel none "$@" 2>&1 | tee "$log"
+timeout 1500 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Firestreamer.Tests.dll -parallel none "$@" 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 awk '/Tests  Total:/{gsub(",","");print $3-$5-$7-$9" passed, "$7+$5" failed, "$9" skipped"}' "$log"

@@ -169,6 +169,25 @@ namespace Firestreamer.Controls
 			}
 		}
 
+		private void ActivityGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+		{
+			// The severity icon is handed to the image column as a bitmap, which every grid
+			// implementation paints (Mono's image cell cannot convert an Icon value).
+			System.Drawing.Icon icon = e.Value as System.Drawing.Icon;
+			if ((e.ColumnIndex == this.SeverityColumn.Index) && (icon != null))
+			{
+				System.Drawing.Bitmap bitmap;
+				if (!this.SeverityBitmaps.TryGetValue(icon, out bitmap))
+				{
+					bitmap = icon.ToBitmap();
+					this.SeverityBitmaps[icon] = bitmap;
+				}
+				e.Value = bitmap;
+				e.FormattingApplied = true;
+			}
+		}
+		private Dictionary<System.Drawing.Icon, System.Drawing.Bitmap> SeverityBitmaps = new Dictionary<System.Drawing.Icon, System.Drawing.Bitmap>();
+
 		private void ActivityContextMenu_Opening(object sender, CancelEventArgs e)
 		{
 			if (this.ActivityBindingSource == null)
@@ -406,6 +425,7 @@ namespace Firestreamer.Controls
 			this.ActivityGridView.RowsAdded += new DataGridViewRowsAddedEventHandler(this.ActivityGridView_RowsAdded);
 			this.ActivityGridView.SelectionChanged += new EventHandler(this.ActivityGridView_SelectionChanged);
 			this.ActivityGridView.CellContentClick += new DataGridViewCellEventHandler(this.ActivityGridView_CellContentClick);
+			this.ActivityGridView.CellFormatting += new DataGridViewCellFormattingEventHandler(this.ActivityGridView_CellFormatting);
 			// 
 			// SeverityColumn
 			// 

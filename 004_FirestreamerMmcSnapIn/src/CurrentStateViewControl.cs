@@ -36,6 +36,10 @@ namespace Firestreamer.MmcSnapIn {
         public CurrentStateViewControl() {
             InitializeComponent();
             this.Dock = DockStyle.Fill;
+            // Under Mono the grid binds its columns once, when it first gets a binding context, and
+            // only if a list is bound then (a list type yields no columns); in the tab page that
+            // happens before OnLoad reads the map, so an empty map is bound until then.
+            this.MediaMapControl.MediaMap = new MediaMapCollection();
         }
 
         void IFormViewControl.Initialize(FormView view) {

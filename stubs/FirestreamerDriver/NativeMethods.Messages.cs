@@ -26,6 +26,8 @@ namespace Firestreamer.Driver
 		static readonly List<Registration> s_Registrations = new List<Registration>();
 		static readonly Dictionary<IntPtr, Control> s_MessageLoops = new Dictionary<IntPtr, Control>();
 		static readonly MethodInfo s_WndProc = typeof(NativeWindow).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+		static readonly MethodInfo s_XplatPostMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage",
+			BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(IntPtr), typeof(Control).Assembly.GetType("System.Windows.Forms.Msg"), typeof(IntPtr), typeof(IntPtr) }, null);
 
 		internal static IntPtr RegisterDeviceNotification(IntPtr recipient, IntPtr notificationFilter, int flags)
 		{
@@ -109,6 +111,11 @@ namespace Firestreamer.Driver
 						NativeWindow target = NativeWindow.FromHandle(window);
 						if(target != null)
 							s_WndProc.Invoke(target, new object[] { Message.Create(window, msg, wParam, lParam) });
+						// Mono's ApplicationContext.ExitThread posts WM_QUIT to the queue of the thread that first used Windows
+						// Forms, not to the calling thread's queue as user32 PostQuitMessage does; so when a window's message
+						// destroyed it (its WM_DESTROY ends its thread), the WM_QUIT is posted to this thread's queue here.
+						if(target != null && target.Handle == IntPtr.Zero)
+							s_XplatPostMessage.Invoke(null, new object[] { messageLoop.Handle, Enum.ToObject(s_XplatPostMessage.GetParameters()[1].ParameterType, 0x0012), IntPtr.Zero, IntPtr.Zero });
 					}
 					finally
 					{

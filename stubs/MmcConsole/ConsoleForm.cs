@@ -30,7 +30,6 @@ namespace Microsoft.ManagementConsole.Host
 
 		private ScopeNode m_CurrentNode;
 		private FormView m_CurrentView;
-		private string m_CurrentViewName;
 		private SyncStatus m_RunningStatus;
 		private string m_PendingSelect;
 
@@ -336,7 +335,6 @@ namespace Microsoft.ManagementConsole.Host
 				int index = scopeNode.ViewDescriptions.DefaultIndex;
 				description = descriptions[index >= 0 && index < descriptions.Count ? index : 0];
 			}
-			m_CurrentViewName = description == null ? null : description.DisplayName;
 
 			FormView view;
 			if (m_Views.TryGetValue(scopeNode, out view) || description == null)
@@ -383,10 +381,18 @@ namespace Microsoft.ManagementConsole.Host
 			});
 			if (m_CurrentNode != null)
 			{
+				// One section for the selected node: its items, its view's items, then the standard verbs.
 				AddHeader(m_CurrentNode.DisplayName);
 				foreach (ActionsPaneItem item in m_CurrentNode.ActionsPaneItems)
 				{
 					AddItem(item);
+				}
+				if (m_CurrentView != null)
+				{
+					foreach (ActionsPaneItem item in m_CurrentView.ActionsPaneItems)
+					{
+						AddItem(item);
+					}
 				}
 				if ((m_CurrentNode.EnabledStandardVerbs & StandardVerbs.Refresh) != 0)
 				{
@@ -395,14 +401,6 @@ namespace Microsoft.ManagementConsole.Host
 				if ((m_CurrentNode.EnabledStandardVerbs & StandardVerbs.Properties) != 0)
 				{
 					AddButton("Properties", null, -1, (sender, e) => ShowProperties());
-				}
-			}
-			if (m_CurrentView != null && m_CurrentView.ActionsPaneItems.Count > 0)
-			{
-				AddHeader(m_CurrentViewName ?? m_CurrentNode.DisplayName);
-				foreach (ActionsPaneItem item in m_CurrentView.ActionsPaneItems)
-				{
-					AddItem(item);
 				}
 			}
 			m_ActionsPanel.ResumeLayout();

@@ -56,18 +56,22 @@ namespace Firestreamer.Tests.Driver
 		/// </summary>
 		public string DeviceControl(string arguments)
 		{
+			return DeviceControl(Folder, arguments, process => process.WaitForExit());
+		}
+
+		public static string DeviceControl(string folder, string arguments, Action<Process> waitForExit)
+		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
 			while(!File.Exists(Path.Combine(dir, "stubs/FirestreamerDevice/devicectl")))
 				dir = Path.GetDirectoryName(dir.TrimEnd('/'));
 			ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(dir, "stubs/FirestreamerDevice/devicectl") + " " + arguments);
 			start.UseShellExecute = false;
 			start.RedirectStandardOutput = true;
-			start.EnvironmentVariables["FIRESTREAMER_DEVICE_DIR"] = Folder;
+			start.EnvironmentVariables["FIRESTREAMER_DEVICE_DIR"] = folder;
 			using(Process process = Process.Start(start))
 			{
-				string output = process.StandardOutput.ReadToEnd();
-				process.WaitForExit();
-				return output.Trim();
+				waitForExit(process);
+				return process.StandardOutput.ReadToEnd().Trim();
 			}
 		}
 
