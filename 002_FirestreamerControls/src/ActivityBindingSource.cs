@@ -83,6 +83,9 @@ namespace Firestreamer.Controls
 			// collection is cleared and refilled.
 			this.DataSource = typeof(Driver.DeviceEventCollection);
 			this.EventCollection.Clear();
+			// Mono takes the item type of a list that has items from its first item; bound while
+			// empty, the collection's item type is DeviceEvent, so any event can be added later.
+			this.DataSource = this.EventCollection;
 			if ((this.IDeviceNotify != null) && this.IDeviceNotify.IsDeviceAccessible)
 			{
 				try
@@ -102,7 +105,7 @@ namespace Firestreamer.Controls
 					this.EventCollection.Clear();
 				}
 			}
-			this.DataSource = this.EventCollection;
+			this.ResetBindings(false);
 		}
 
 		private void DeviceStateChanged(object sender, Driver.DeviceStateChangedEventArgs e)
@@ -164,6 +167,7 @@ namespace Firestreamer.Controls
 			switch (deviceEvent.Severity)
 			{
 			case Driver.DeviceEventSeverity.Information:
+			case Driver.DeviceEventSeverity.Success:
 			case Driver.DeviceEventSeverity.Warning:
 			case Driver.DeviceEventSeverity.Error:
             case Driver.DeviceEventSeverity.Critical:

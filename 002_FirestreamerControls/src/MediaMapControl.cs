@@ -309,6 +309,20 @@ namespace Firestreamer.Controls
             this.ValidateRow(e.RowIndex);
         }
         
+        /// <summary>
+        /// Mono's grid raises RowsAdded only for rows it adds itself, not for rows bound from the
+        /// list, never raises RowValidated, and raises CellValidated before it stores the value.
+        /// So every row is also checked after the list changed (the grid, through the binding
+        /// source's currency manager, has taken the change first) and after a value was stored.
+        /// </summary>
+        private void DataGridView_RowsChanged(object sender, EventArgs e)
+        {
+            for (int i = 0; i < this.DataGridView.Rows.Count; ++i)
+            {
+                this.ValidateRow(i);
+            }
+        }
+        
         private void ValidateRow(int rowIndex)
         {
             // Rows are checked only when editable and when both a positive library number and a
@@ -675,6 +689,7 @@ namespace Firestreamer.Controls
             this._BindingSource.DataSource = typeof(MediaMapCollection);
             this._BindingSource.AddingNew += new AddingNewEventHandler(this.BindingSource_AddingNew);
             this._BindingSource.ListChanged += new ListChangedEventHandler(this.BindingSource_ListChanged);
+            this._BindingSource.ListChanged += new ListChangedEventHandler(this.DataGridView_RowsChanged);
             // 
             // _BindingNavigator
             // 
@@ -795,6 +810,7 @@ namespace Firestreamer.Controls
             this._DataGridView.CellValidated += new DataGridViewCellEventHandler(this.DataGridView_CellValidated);
             this._DataGridView.RowsAdded += new DataGridViewRowsAddedEventHandler(this.DataGridView_RowsAdded);
             this._DataGridView.RowValidated += new DataGridViewCellEventHandler(this.DataGridView_RowValidated);
+            this._DataGridView.CellValueChanged += new DataGridViewCellEventHandler(this.DataGridView_RowsChanged);
             this._DataGridView.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(this.DataGridView_EditingControlShowing);
             this._DataGridView.DataError += new DataGridViewDataErrorEventHandler(this.DataGridView_DataError);
             // 

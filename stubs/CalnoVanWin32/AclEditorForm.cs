@@ -247,6 +247,13 @@ namespace CalnoVan.Win32
                 entry.Mask |= mask;
             else
                 entry.Mask &= ~mask;
+            // As in the real editor, clearing a right keeps the checked rights that do not include
+            // it (clearing Full Control leaves Standard Use).
+            for (int n = 0; n < m_Rights.Items.Count; ++n)
+            {
+                if (e.NewValue == CheckState.Unchecked && m_Rights.GetItemChecked(n) && (AccessMaskOfItem(n) & mask) != mask)
+                    entry.Mask |= AccessMaskOfItem(n);
+            }
             // The other rights follow the new mask; the clicked one takes e.NewValue.
             m_Updating = true;
             for (int n = 0; n < m_Rights.Items.Count; ++n)

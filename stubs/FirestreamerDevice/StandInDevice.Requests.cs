@@ -16,7 +16,7 @@ namespace Firestreamer.StandIn
 		const int StatusObjectNameNotFound = unchecked((int)0xC0000034);
 		const int StatusObjectPathNotFound = unchecked((int)0xC000003A);
 		const int StatusInvalidDeviceRequest = unchecked((int)0xC0000010);
-		const string DefaultSecurityDescriptor = "O:BAG:SYD:(A;;FA;;;SY)(A;;FA;;;BA)(A;;0x1201bf;;;AU)";
+		const string DefaultSecurityDescriptor = "O:BAG:SYD:(A;;FA;;;SY)(A;;FA;;;BA)";
 		const string FileMediumExtension = ".img";
 
 		/// <summary>

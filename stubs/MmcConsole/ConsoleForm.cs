@@ -134,6 +134,9 @@ namespace Microsoft.ManagementConsole.Host
 
 		private void BuildTree()
 		{
+			// Within an update Mono's tree expands without scrolling its window, whose wait for the X server's
+			// answer can hang while the snap-in's notification window thread reads the same X connection.
+			m_Tree.BeginUpdate();
 			m_Tree.Nodes.Clear();
 			m_TreeNodes.Clear();
 			if (m_SnapIn.RootNode != null)
@@ -143,6 +146,7 @@ namespace Microsoft.ManagementConsole.Host
 				root.Expand();
 				m_Tree.SelectedNode = root;
 			}
+			m_Tree.EndUpdate();
 			TrySelectPending();
 		}
 

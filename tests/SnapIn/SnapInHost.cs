@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -57,6 +58,28 @@ namespace Firestreamer.Tests.SnapIn
 		public static T Find<T>(Control parent, string name) where T : Control
 		{
 			return (T)parent.Controls.Find(name, true)[0];
+		}
+
+		/// <summary>What the action writes to standard output (the stand-in console writes help topics there).</summary>
+		public static string Output(System.Action action)
+		{
+			TextWriter saved = System.Console.Out;
+			StringWriter output = new StringWriter();
+			System.Console.SetOut(output);
+			try { action(); }
+			finally { System.Console.SetOut(saved); }
+			return output.ToString();
+		}
+
+		/// <summary>What the action traces (System.Diagnostics.Trace).</summary>
+		public static string Trace(System.Action action)
+		{
+			StringWriter output = new StringWriter();
+			TextWriterTraceListener listener = new TextWriterTraceListener(output);
+			System.Diagnostics.Trace.Listeners.Add(listener);
+			try { action(); }
+			finally { System.Diagnostics.Trace.Listeners.Remove(listener); }
+			return output.ToString();
 		}
 
 		/// <summary>Runs stubs/FirestreamerDevice/devicectl on this device.</summary>
