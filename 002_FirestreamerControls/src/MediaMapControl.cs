@@ -606,6 +606,11 @@ namespace Firestreamer.Controls
             }
             
             this.DataGridView.SelectAll();
+            // Mono's SelectAll selects only the cells in RowHeaderSelect mode, .NET's the rows, which Cut and Delete need.
+            foreach (DataGridViewRow row in this.DataGridView.Rows)
+            {
+                row.Selected = true;
+            }
         }
         
         public bool IsCurrentCellInEditMode

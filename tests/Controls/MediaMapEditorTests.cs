@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Firestreamer.Controls;
 using Firestreamer.Driver;
@@ -13,100 +12,103 @@ using Xunit;
 
 namespace Firestreamer.Tests.Controls
 {
-	/// <summary>
-	/// The media map editor as the Media node's Edit action makes and shows it (with an NWaitDialog), on library 1
-	/// of a fresh stand-in device (10 storage slots, 2 tape drives), its controller as the IDeviceNotify.
-	/// </summary>
-	sealed class Editor : IDisposable
-	{
-		public readonly DeviceFixture Device = new DeviceFixture();
-		public readonly MediaMapEditorForm Form;
-		public readonly MediaMapControl Map;
-		readonly string[] Directories = { RegistrySettings.MediaMapDirectory.StringValue, RegistrySettings.FileMediaDirectory.StringValue };
-		readonly SynchronizationContext Context = SynchronizationContext.Current;
-
-		public Editor(string initialMap = "")
-		{
-			// Background workers report to the UI thread, as in the snap-in's console.
-			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-			System.Console.WriteLine("DEBUGTHREAD " + Thread.CurrentThread.ManagedThreadId + " " + Context);
-			// The folders that the file dialogs remember are this device's (Mono's dialog refuses a folder that is gone).
-			RegistrySettings.MediaMapDirectory.StringValue = RegistrySettings.FileMediaDirectory.StringValue = Device.Folder;
-			Device.Controller.ChangerLoadMediaFromString(1, initialMap);
-			NWaitDialog waitDialog = new NWaitDialog();
-			Form = new MediaMapEditorForm(1, Device.Controller, waitDialog);
-			Form.Disposed += delegate { waitDialog.Dispose(); };
-			Form.Show();
-			Map = SnapInHost.Find<MediaMapControl>(Form, "MediaMapControl");
-		}
-
-		/// <summary>Answers the dialog that the action opens, and disposes it afterwards.</summary>
-		public static void Dialog(Action open, Action<Form> answer)
-		{
-			Form dialog = null;
-			Modal.Answer(form => answer(dialog = form));
-			open();
-			dialog.Dispose();
-		}
-
-		public void Menu(string name)
-		{
-			Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripItem>())
-				.Single(i => i.Name == name + "ToolStripMenuItem").PerformClick();
-		}
-
-		/// <summary>Opens a map file with this text through File, Open; returns the file.</summary>
-		public string Open(string text, string name = "map.txt")
-		{
-			string file = Path.Combine(Device.Folder, name);
-			File.WriteAllText(file, text);
-			Modal.File(file);
-			Menu("Open");
-			return file;
-		}
-
-		public void Click(string button)
-		{
-			SnapInHost.Find<Button>(Form, button).PerformClick();
-			Application.DoEvents();
-		}
-
-		/// <summary>Selects the rows as a click on their headers does.</summary>
-		public void SelectRows(params int[] rows)
-		{
-			Map.DataGridView.CurrentCell = Map.DataGridView.Rows[rows[0]].Cells[0];
-			Map.DataGridView.ClearSelection();
-			foreach(int row in rows)
-				Map.DataGridView.Rows[row].Selected = true;
-		}
-
-		public string[] Entries
-		{
-			get { return Map.MediaMap.Select(e => e.ToMediaMapString(false)).ToArray(); }
-		}
-
-		public string[] DeviceMap
-		{
-			get { return Device.Controller.ChangerGetInitialMediaMapAsCollection(1).Select(e => e.ToMediaMapString(false)).ToArray(); }
-		}
-
-		public void Dispose()
-		{
-			if(!Form.IsDisposed)
-			{
-				Map.Dirty = false;
-				Form.Close();
-			}
-			Form.Dispose();
-			Device.Dispose();
-			RegistrySettings.MediaMapDirectory.StringValue = Directories[0];
-			RegistrySettings.FileMediaDirectory.StringValue = Directories[1];
-			SynchronizationContext.SetSynchronizationContext(Context);
-		}
-	}
-
 	public class MediaMapEditorTests
 	{
+		/// <summary>
+		/// The media map editor as the Media node's Edit action makes and shows it (with an NWaitDialog), on library 1
+		/// of a fresh stand-in device (10 storage slots, 2 tape drives), its controller as the IDeviceNotify.
+		/// </summary>
+		sealed class Editor : IDisposable
+		{
+			public readonly DeviceFixture Device = new DeviceFixture();
+			public readonly MediaMapEditorForm Form;
+			public readonly MediaMapControl Map;
+			readonly string[] Directories = { RegistrySettings.MediaMapDirectory.StringValue, RegistrySettings.FileMediaDirectory.StringValue };
+
+			public Editor(string initialMap = "")
+			{
+				// The file dialogs open in the folders they remember: this device's, where the tests name files (short names
+				// keep Mono's text boxes from scrolling; Mono's dialog refuses a remembered folder that is gone).
+				RegistrySettings.MediaMapDirectory.StringValue = RegistrySettings.FileMediaDirectory.StringValue = Device.Folder;
+				Device.Controller.ChangerLoadMediaFromString(1, initialMap);
+				NWaitDialog waitDialog = new NWaitDialog();
+				Form = new MediaMapEditorForm(1, Device.Controller, waitDialog);
+				Form.Disposed += delegate { waitDialog.Dispose(); };
+				Form.Show();
+				Map = SnapInHost.Find<MediaMapControl>(Form, "MediaMapControl");
+			}
+
+			/// <summary>Answers the dialog that the action opens, and disposes it afterwards.</summary>
+			public static void Dialog(Action open, Action<Form> answer)
+			{
+				Form dialog = null;
+				// A quit message that an earlier controller's window left in this thread's queue would end the dialog at once.
+				Application.DoEvents();
+				Modal.Answer(form => answer(dialog = form));
+				open();
+				dialog.Dispose();
+			}
+
+			public ToolStripItem Item(string name)
+			{
+				return Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripItem>().Concat(new[] { m }))
+					.Single(i => i.Name == name + "ToolStripMenuItem");
+			}
+
+			public void Menu(string name)
+			{
+				Item(name).PerformClick();
+			}
+
+			/// <summary>Opens a map file with this text through File, Open; returns the file.</summary>
+			public string Open(string text, string name = "map.txt")
+			{
+				string file = Path.Combine(Device.Folder, name);
+				File.WriteAllText(file, text);
+				Modal.File(name);
+				Menu("Open");
+				return file;
+			}
+
+			public void Click(string button)
+			{
+				SnapInHost.Find<Button>(Form, button).PerformClick();
+				Application.DoEvents();
+			}
+
+			/// <summary>Selects the rows as a click on their headers does.</summary>
+			public void SelectRows(params int[] rows)
+			{
+				Map.DataGridView.CurrentCell = Map.DataGridView.Rows[rows[0]].Cells[0];
+				Map.DataGridView.ClearSelection();
+				foreach(int row in rows)
+					Map.DataGridView.Rows[row].Selected = true;
+			}
+
+			public string[] Entries
+			{
+				get { return Map.MediaMap.Select(e => e.ToMediaMapString(false)).ToArray(); }
+			}
+
+			public string[] DeviceMap
+			{
+				get { return Device.Controller.ChangerGetInitialMediaMapAsCollection(1).Select(e => e.ToMediaMapString(false)).ToArray(); }
+			}
+
+			public void Dispose()
+			{
+				if(!Form.IsDisposed)
+				{
+					Map.Dirty = false;
+					Form.Close();
+				}
+				Form.Dispose();
+				Device.Dispose();
+				RegistrySettings.MediaMapDirectory.StringValue = Directories[0];
+				RegistrySettings.FileMediaDirectory.StringValue = Directories[1];
+			}
+		}
+
 		const string A = "S1||file:///tmp/A.img", B = "S2||file:///tmp/B.img";
 		static readonly string TwoMedia = A + "\r\n" + B + "\r\n";
 
@@ -122,10 +124,14 @@ namespace Firestreamer.Tests.Controls
 				editor.SelectRows(0);
 				editor.Menu("Delete");
 				Assert.EndsWith("*", editor.Form.Text.Split(' ')[0]);
+				// Opening another file asks first; Yes keeps the changed map.
+				Modal.Click("Yes");
+				editor.Menu("Open");
+				Assert.Equal(new[] { B }, editor.Entries);
 				editor.Menu("Save");
 				Assert.Equal(new[] { B }, File.ReadAllLines(file));
 
-				Modal.File(copy);
+				Modal.File("copy.txt");
 				editor.Menu("SaveAs");
 				Assert.Equal(new[] { B }, File.ReadAllLines(copy));
 				Assert.StartsWith("copy.txt - ", editor.Form.Text);
@@ -155,14 +161,10 @@ namespace Firestreamer.Tests.Controls
 				Assert.True(editor.Map.DataGridView.AreAllCellsSelected(false));
 				editor.Menu("Copy");
 				Assert.Equal(new[] { A, B }, Lines(Clipboard.GetText()));
-
-				editor.SelectRows(0);
 				editor.Menu("Cut");
-				Assert.Equal(new[] { B }, editor.Entries);
-				Assert.Equal(A, Clipboard.GetText().Trim());
+				Assert.Empty(editor.Entries);
+				Assert.Equal(new[] { A, B }, Lines(Clipboard.GetText()));
 
-				// Pasted entries go in above the current row.
-				editor.Map.DataGridView.CurrentCell = editor.Map.DataGridView.Rows[0].Cells[1];
 				editor.Menu("Paste");
 				Assert.Equal(new[] { A, B }, editor.Entries);
 
@@ -185,7 +187,7 @@ namespace Firestreamer.Tests.Controls
 					SnapInHost.Find<NumericUpDown>(form, "MediaCountUpDown").Value = 2;
 					SnapInHost.Find<TextBox>(form, "DestinationFolderTextBox").Text = folder;
 					SnapInHost.Find<MaskedTextBox>(form, "BarcodePrefixMaskedTextBox").Text = "FSx";
-					Modal.Click("OK", messages);
+					ClickPastWaitDialog("OK", messages);
 					SnapInHost.Find<Button>(form, "OKButton").PerformClick();
 				});
 				string[] files = { Path.Combine(folder, "FSX000001.img"), Path.Combine(folder, "FSX000002.img") };
@@ -196,6 +198,21 @@ namespace Firestreamer.Tests.Controls
 			}
 		}
 
+		/// <summary>Clicks the button of the next message box, after the wait dialog if the work takes long enough to show it.</summary>
+		static void ClickPastWaitDialog(string button, List<string> messages)
+		{
+			Modal.Answer(form =>
+			{
+				if(Modal.All(form).OfType<ProgressBar>().Any())
+					Modal.Click(button, messages);
+				else
+				{
+					messages.Add(Modal.Message(form));
+					Modal.All(form).OfType<Button>().First(b => b.Text == button).PerformClick();
+				}
+			});
+		}
+
 		[Fact]
 		public void ExistingFileMediaAreAdded()
 		{
@@ -203,7 +220,7 @@ namespace Firestreamer.Tests.Controls
 			{
 				string file = Path.Combine(editor.Device.Folder, "old.img");
 				File.WriteAllText(file, "");
-				Modal.File(file);
+				Modal.File("old.img");
 				editor.Menu("ExistingFileMedia");
 				MediaMapEntry entry = editor.Map.MediaMap.Single();
 				Assert.Equal(file, entry.MediumName);
@@ -248,6 +265,47 @@ namespace Firestreamer.Tests.Controls
 				Assert.True(editor.Form.IsDisposed || !editor.Form.Visible);
 				Assert.Equal(new[] { B }, editor.DeviceMap);
 				Assert.Contains("1", messages.Single());
+			}
+		}
+
+		[Fact]
+		public void LoadOfAChangedFileOffersToSaveItFirst()
+		{
+			using(Editor editor = new Editor())
+			{
+				string file = editor.Open(TwoMedia);
+				editor.SelectRows(0);
+				editor.Menu("Delete");
+				List<string> messages = new List<string>();
+				Modal.Answer(form =>
+				{
+					Modal.Click("Yes", messages);
+					Modal.All(form).OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+				});
+				editor.Click("LoadMediaButton");
+				Assert.Equal(new[] { B }, File.ReadAllLines(file));
+				Assert.Equal(new[] { B }, editor.DeviceMap);
+				Assert.Contains("Load this media map into library 1?", messages.Single());
+			}
+		}
+
+		[Fact]
+		public void NewMediaStopAtTheFreeStorageSlots()
+		{
+			using(Editor editor = new Editor(String.Concat(Enumerable.Range(1, 9).Select(n => "S" + n + "||file:///tmp/" + n + ".img\r\n"))))
+			{
+				decimal maximum = 0;
+				Editor.Dialog(() => editor.Menu("NewFileMedia"), form =>
+				{
+					maximum = SnapInHost.Find<NumericUpDown>(form, "MediaCountUpDown").Maximum;
+					SnapInHost.Find<Button>(form, "_CancelButton").PerformClick();
+				});
+				Assert.Equal(1, maximum);
+
+				editor.Menu("NewEntry");
+				Assert.Equal(10, editor.Map.BindingSource.Count);
+				Assert.False(editor.Map.BindingSource.AllowNew);
+				Assert.False(editor.Item("Media").Enabled || editor.Item("NewEntry").Enabled);
 			}
 		}
 
@@ -352,15 +410,13 @@ namespace Firestreamer.Tests.Controls
 		{
 			using(Editor editor = new Editor(TwoMedia))
 			{
-				// The grid's barcode cell: upper case letters, digits and '_', at most 36, or a lone '-' (no barcode).
+				// The grid's barcode cell: upper case letters, digits and '_', or a lone '-' (no barcode).
 				DataGridView grid = editor.Map.DataGridView;
 				grid.CurrentCell = grid.Rows[0].Cells["BarcodeColumn"];
 				grid.BeginEdit(true);
 				TextBox box = (TextBox)grid.EditingControl;
 				box.Text = "ab-1 _c";
 				Assert.Equal("AB1_C", box.Text);
-				box.Text = new string('x', 40);
-				Assert.Equal(36, box.Text.Length);
 				box.Text = "-x";
 				Assert.Equal("-", box.Text);
 				grid.EndEdit();

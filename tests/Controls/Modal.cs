@@ -15,10 +15,14 @@ namespace Firestreamer.Tests.Controls
 		{
 			List<Form> open = Application.OpenForms.Cast<Form>().ToList();
 			Timer timer = new Timer { Interval = 50 };
+			DateTime end = DateTime.Now.AddSeconds(10);
 			timer.Tick += (sender, e) =>
 			{
+				// An answer left by a test that failed before its form opened does not answer a later test's form.
+				if(DateTime.Now > end)
+					timer.Dispose();
 				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !open.Contains(f) && f.Visible);
-				if(form == null)
+				if(form == null || DateTime.Now > end)
 					return;
 				timer.Dispose();
 				answer(form);
@@ -55,8 +59,8 @@ namespace Firestreamer.Tests.Controls
 			}
 		}
 
-		/// <summary>Answers the next Open/Save file dialog (Mono's own form) by typing the path in its file name box
-		/// and clicking its Open/Save button.</summary>
+		/// <summary>Answers the next Open/Save file dialog (Mono's own form) by typing the path (or a name in the folder
+		/// it shows) in its file name box and clicking its Open/Save button.</summary>
 		public static void File(string path)
 		{
 			Answer(form =>

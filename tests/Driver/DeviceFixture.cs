@@ -13,6 +13,9 @@ namespace Firestreamer.Tests.Driver
 	public sealed class DeviceFixture : IDisposable
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "fs-driver-tests-" + Guid.NewGuid().ToString("N"));
+		// Mono's WindowsFormsSynchronizationContext posts to the thread that first touched it: make that the test's thread
+		// (as the console's window does), not the controller's notification thread, which ends with the controller.
+		readonly bool UIThread = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
 		public readonly Controller Controller = new Controller();
 		public readonly List<DeviceEvent> Events = new List<DeviceEvent>();
 		public readonly List<bool> StateChanges = new List<bool>();
@@ -78,6 +81,9 @@ namespace Firestreamer.Tests.Driver
 		public void Dispose()
 		{
 			Controller.Dispose();
+			// The notification window's ExitThread posts WM_QUIT (under Mono) to the thread that first used Windows Forms,
+			// this one: take it off the queue, or it ends the next modal dialog at once.
+			System.Windows.Forms.Application.DoEvents();
 			try { Directory.Delete(Folder, true); } catch(IOException) { }
 		}
 	}
