@@ -79,7 +79,12 @@ namespace Firestreamer.Driver
             m_Controller.OnDeviceEventReceived( new EventUnableToAccessFirestreamer( ex ) );
          }
 
+#if WINDOWS_API_STAND_IN
+         // The stand-in's message loop: Mono's X11 loop belongs to the UI thread alone.
+         NativeMethods.RunMessageLoop( m_ApplicationContext );
+#else
          Application.Run( m_ApplicationContext );
+#endif
       }
 
 

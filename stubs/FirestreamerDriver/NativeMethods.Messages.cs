@@ -1,10 +1,13 @@
-// Stand-in for user32 device notifications and posted messages: RegisterDeviceNotification records
-// the window and a helper control on the window's thread; messages reach the window's WndProc on
-// that thread through its message loop (Control.BeginInvoke), as the window manager would deliver them.
+// Stand-in for user32 device notifications, posted messages and a window thread's message loop:
+// RegisterDeviceNotification records the window, whose messages (posted ones and WM_DEVICECHANGE) wait in the
+// queue of the thread that owns it; RunMessageLoop, that thread's loop in Application.Run's place, hands them to
+// the window's WndProc there, as the window manager would. Mono's X11 message loop stays the UI thread's alone:
+// it shares one display connection between threads, and a second thread polling it takes the UI thread's events.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using Firestreamer.StandIn;
 
@@ -23,11 +26,25 @@ namespace Firestreamer.Driver
 			public IntPtr NotifyHandle;
 		}
 
+		/// <summary>
+		/// A thread's message queue: the messages posted to its windows, each with the data buffer to free once it was
+		/// handled; closed when the thread's loop ends.
+		/// </summary>
+		sealed class MessageQueue
+		{
+			public readonly Queue<KeyValuePair<Message, IntPtr>> Messages = new Queue<KeyValuePair<Message, IntPtr>>();
+			public bool Closed;
+		}
+
 		static readonly List<Registration> s_Registrations = new List<Registration>();
-		static readonly Dictionary<IntPtr, Control> s_MessageLoops = new Dictionary<IntPtr, Control>();
+		static readonly Dictionary<IntPtr, MessageQueue> s_WindowQueues = new Dictionary<IntPtr, MessageQueue>();
+		[ThreadStatic] static MessageQueue t_ThreadQueue;
 		static readonly MethodInfo s_WndProc = typeof(NativeWindow).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
-		static readonly MethodInfo s_XplatPostMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage",
-			BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(IntPtr), typeof(Control).Assembly.GetType("System.Windows.Forms.Msg"), typeof(IntPtr), typeof(IntPtr) }, null);
+
+		static MessageQueue ThreadQueue
+		{
+			get { return t_ThreadQueue ?? (t_ThreadQueue = new MessageQueue()); }
+		}
 
 		internal static IntPtr RegisterDeviceNotification(IntPtr recipient, IntPtr notificationFilter, int flags)
 		{
@@ -61,16 +78,8 @@ namespace Firestreamer.Driver
 				return IntPtr.Zero;
 			}
 			lock(s_Lock)
-			{
-				// The window's messages are handed to its thread, which is the calling thread here.
-				if(!s_MessageLoops.ContainsKey(recipient))
-				{
-					Control messageLoop = new Control();
-					messageLoop.CreateControl();
-					IntPtr created = messageLoop.Handle;
-					s_MessageLoops[recipient] = messageLoop;
-				}
-			}
+				// The window's messages go to the queue of its thread, which is the calling thread here.
+				s_WindowQueues[recipient] = ThreadQueue;
 			registration.NotifyHandle = AddHandle(registration);
 			lock(s_Lock)
 				s_Registrations.Add(registration);
@@ -97,38 +106,68 @@ namespace Firestreamer.Driver
 		/// </summary>
 		static bool Deliver(IntPtr window, int msg, IntPtr wParam, IntPtr lParam, IntPtr data)
 		{
-			Control messageLoop;
+			MessageQueue queue;
 			lock(s_Lock)
-				s_MessageLoops.TryGetValue(window, out messageLoop);
-			if(messageLoop == null)
+				s_WindowQueues.TryGetValue(window, out queue);
+			if(queue == null)
 				return false;
-			try
+			lock(queue)
 			{
-				messageLoop.BeginInvoke((MethodInvoker)delegate
+				if(queue.Closed)
+					return false;
+				queue.Messages.Enqueue(new KeyValuePair<Message, IntPtr>(Message.Create(window, msg, wParam, lParam), data));
+				Monitor.Pulse(queue);
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The calling thread's message loop: hands each message posted to the thread's windows to the window's WndProc
+		/// until the context's thread ends (ExitThread, as the window's WM_DESTROY calls it).
+		/// </summary>
+		internal static void RunMessageLoop(ApplicationContext context)
+		{
+			MessageQueue queue = ThreadQueue;
+			context.ThreadExit += delegate
+			{
+				lock(queue)
 				{
-					try
-					{
-						NativeWindow target = NativeWindow.FromHandle(window);
-						if(target != null)
-							s_WndProc.Invoke(target, new object[] { Message.Create(window, msg, wParam, lParam) });
-						// Mono's ApplicationContext.ExitThread posts WM_QUIT to the queue of the thread that first used Windows
-						// Forms, not to the calling thread's queue as user32 PostQuitMessage does; so when a window's message
-						// destroyed it (its WM_DESTROY ends its thread), the WM_QUIT is posted to this thread's queue here.
-						if(target != null && target.Handle == IntPtr.Zero)
-							s_XplatPostMessage.Invoke(null, new object[] { messageLoop.Handle, Enum.ToObject(s_XplatPostMessage.GetParameters()[1].ParameterType, 0x0012), IntPtr.Zero, IntPtr.Zero });
-					}
-					finally
-					{
-						if(data != IntPtr.Zero)
-							Marshal.FreeHGlobal(data);
-					}
-				});
-				return true;
-			}
-			catch(InvalidOperationException)
+					queue.Closed = true;
+					Monitor.Pulse(queue);
+				}
+			};
+			while(true)
 			{
-				return false;
+				KeyValuePair<Message, IntPtr> message;
+				lock(queue)
+				{
+					while(!queue.Closed && queue.Messages.Count == 0)
+						Monitor.Wait(queue);
+					if(queue.Closed)
+						break;
+					message = queue.Messages.Dequeue();
+				}
+				try
+				{
+					NativeWindow target = NativeWindow.FromHandle(message.Key.HWnd);
+					if(target != null)
+						s_WndProc.Invoke(target, new object[] { message.Key });
+				}
+				catch(TargetInvocationException ex)
+				{
+					// As user32's window procedure wrapper does for a window's exception.
+					Application.OnThreadException(ex.InnerException);
+				}
+				finally
+				{
+					if(message.Value != IntPtr.Zero)
+						Marshal.FreeHGlobal(message.Value);
+				}
 			}
+			lock(queue)
+				foreach(KeyValuePair<Message, IntPtr> message in queue.Messages)
+					if(message.Value != IntPtr.Zero)
+						Marshal.FreeHGlobal(message.Value);
 		}
 
 		/// <summary>

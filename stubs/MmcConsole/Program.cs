@@ -27,9 +27,6 @@ namespace Microsoft.ManagementConsole.Host
 		[STAThread]
 		public static int Main(string[] args)
 		{
-			// Mono's X input method is not safe with a second thread pumping messages (the snap-in's device
-			// notification window): it is read once, before the first window.
-			Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
 			string select = null;
 			int closeAfter = 0;
 			List<string> positional = new List<string>();

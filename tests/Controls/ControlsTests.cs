@@ -283,5 +283,30 @@ namespace Firestreamer.Tests.Controls
 				form.Close();
 			}
 		}
+
+		[Fact]
+		public void KeyBoxScrollsAsTypedWhileTheDeviceIsConnected()
+		{
+			using(DeviceFixture device = new DeviceFixture())
+			using(LicenseKeyForm form = new LicenseKeyForm(device.Controller))
+			{
+				form.Show();
+				TextBox key = SnapInHost.Find<TextBox>(form, "KeyTextBox");
+				key.Focus();
+				// Each character past the box's width scrolls it sideways; a scroll that waits for its X event, which the
+				// notification window's thread took, never returns.
+				for(int i = 0; i < 150; ++i)
+				{
+					key.AppendText(((char)('A' + i % 26)).ToString());
+					Application.DoEvents();
+					Thread.Sleep(10);
+				}
+				Assert.Equal(150, key.TextLength);
+				int before = device.EventCount;
+				device.Controller.ChangerLoadMediaFromString(1, "");
+				device.WaitForEvent<DeviceEvent>(before);
+				form.Close();
+			}
+		}
 	}
 }

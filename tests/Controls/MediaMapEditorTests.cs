@@ -27,8 +27,6 @@ namespace Firestreamer.Tests.Controls
 
 			public Editor(string initialMap = "")
 			{
-				// A WM_QUIT that an earlier test's controller left on this thread would end the first dialog at once.
-				Application.DoEvents();
 				// The file dialogs open in the folders they remember: this device's, where the tests name files (short names
 				// keep Mono's text boxes from scrolling; Mono's dialog refuses a remembered folder that is gone).
 				RegistrySettings.MediaMapDirectory.StringValue = RegistrySettings.FileMediaDirectory.StringValue = Device.Folder;
@@ -44,8 +42,6 @@ namespace Firestreamer.Tests.Controls
 			public static void Dialog(Action open, Action<Form> answer)
 			{
 				Form dialog = null;
-				// A quit message that an earlier controller's window left in this thread's queue would end the dialog at once.
-				Application.DoEvents();
 				Modal.Answer(form => answer(dialog = form));
 				open();
 				dialog.Dispose();

@@ -81,9 +81,6 @@ namespace Firestreamer.Tests.Driver
 		public void Dispose()
 		{
 			Controller.Dispose();
-			// The notification window's ExitThread posts WM_QUIT (under Mono) to the thread that first used Windows Forms,
-			// this one: take it off the queue, or it ends the next modal dialog at once.
-			System.Windows.Forms.Application.DoEvents();
 			try { Directory.Delete(Folder, true); } catch(IOException) { }
 		}
 	}
