@@ -38,7 +38,11 @@ namespace Firestreamer.Controls
 			get { return this._ActivityBindingSource; }
 			set
 			{
-				// The previous source's ListChanged handler is not detached here.
+				// The previous source's ListChanged handler is detached, so it no longer holds this control.
+				if (this._ActivityBindingSource != null)
+				{
+					this._ActivityBindingSource.ListChanged -= this.ActivityBindingSource_ListChanged;
+				}
 				this._ActivityBindingSource = value;
 				if (this._ActivityBindingSource != null)
 				{
@@ -353,6 +357,10 @@ namespace Firestreamer.Controls
 			if (disposing && (this.components != null))
 			{
 				this.components.Dispose();
+			}
+			if (disposing)
+			{
+				this.ActivityBindingSource = null;
 			}
 			base.Dispose(disposing);
 		}

@@ -50,12 +50,15 @@ namespace Firestreamer.Controls
 				// The designer adds NoMediaLabel at row 0 and the placeholder control at row 1, so
 				// removing index 1 leaves only the label.
 				TableLayoutPanel.Controls.RemoveAt(1); // RemoveAt 1 is the drive medium
+				DummyDriveMediumControl.Dispose();
 				TableLayoutPanel.RowCount = 1;
 				return;
 			}
 
 			// Must remove all controls before changing the RowCount!
 			TableLayoutPanel.Controls.Clear();
+			NoMediaLabel.Dispose();
+			DummyDriveMediumControl.Dispose();
 			// A row count of zero lets the panel add a row for each control added below.
 			TableLayoutPanel.RowCount = 0;
 

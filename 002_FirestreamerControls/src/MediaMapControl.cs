@@ -538,10 +538,11 @@ namespace Firestreamer.Controls
             }
             
             // If everything is selected, one Clear replaces the per-row removals. That raises a
-            // Reset, which marks the map clean instead of dirty.
+            // Reset, which marks the map clean, so the map is marked dirty again afterwards.
             if (this.DataGridView.AreAllCellsSelected(false))
             {
                 this.BindingSource.Clear();
+                this.Dirty = true;
             }
             else
             {

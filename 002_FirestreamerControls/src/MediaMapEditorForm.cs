@@ -433,10 +433,12 @@ namespace Firestreamer.Controls
 			// also passed in to cap how many media it creates.
 			if (this.AvailableEntriesCount == 0)
 				return;
-			CreateFileMediaForm ofm = new CreateFileMediaForm(this.LibraryNumber, this.MediaMapControl.IDeviceNotify, this.IWaitDialog, this.AvailableEntriesCount);
-			ofm.HelpRequested += this.CreateFileMediaHelpRequested;
-			ofm.FileMediumCreated += this.createFileMediaForm_FileMediumCreated;
-			ofm.ShowDialog(this);
+			using (CreateFileMediaForm ofm = new CreateFileMediaForm(this.LibraryNumber, this.MediaMapControl.IDeviceNotify, this.IWaitDialog, this.AvailableEntriesCount))
+			{
+				ofm.HelpRequested += this.CreateFileMediaHelpRequested;
+				ofm.FileMediumCreated += this.createFileMediaForm_FileMediumCreated;
+				ofm.ShowDialog(this);
+			}
 		}
 
 		private void createFileMediaForm_FileMediumCreated(object sender, FileMediumCreatedEventArgs e)
@@ -503,21 +505,23 @@ namespace Firestreamer.Controls
 			if (!this.MediaMapControl.EndEdit())
 				return;
 
-			AddDriveMediaForm adm = new AddDriveMediaForm(this.MediaMapControl.IDeviceNotify);
-			adm.HelpRequested += this.AddDriveMediaMediaHelpRequested;
-			if (adm.ShowDialog(this) != DialogResult.OK)
-				return;
-			// Drive media are added as storage slot entries like file media, and the storage slot
-			// limit is not checked here.
-			foreach (DriveMediumInfo dmi in adm.DriveMediumInfoCollection)
+			using (AddDriveMediaForm adm = new AddDriveMediaForm(this.MediaMapControl.IDeviceNotify))
 			{
-				MediaMapEntry mm = new MediaMapEntry();
-				mm.ChangerElementType = ChangerElementType.StorageSlot;
-				mm.ChangerElementNumber = null;
-				mm.MediumUriType = MediumUriType.DriveMedia;
-				mm.MediumName = dmi.AccessName;
-				mm.ReadOnlyMedium = false;
-				this.MediaMapControl.BindingSource.Add(mm);
+				adm.HelpRequested += this.AddDriveMediaMediaHelpRequested;
+				if (adm.ShowDialog(this) != DialogResult.OK)
+					return;
+				// Drive media are added as storage slot entries like file media, and the storage slot
+				// limit is not checked here.
+				foreach (DriveMediumInfo dmi in adm.DriveMediumInfoCollection)
+				{
+					MediaMapEntry mm = new MediaMapEntry();
+					mm.ChangerElementType = ChangerElementType.StorageSlot;
+					mm.ChangerElementNumber = null;
+					mm.MediumUriType = MediumUriType.DriveMedia;
+					mm.MediumName = dmi.AccessName;
+					mm.ReadOnlyMedium = false;
+					this.MediaMapControl.BindingSource.Add(mm);
+				}
 			}
 		}
 
@@ -719,10 +723,12 @@ namespace Firestreamer.Controls
 			if (Strings.IsEmpty(message))
 				return true;
 
-			ValidateMediaMapForm v = new ValidateMediaMapForm(this.Text, "\r\n"+message);
-			// The user can still go ahead despite the listed errors by confirming the dialog with
-			// OK.
-			return v.ShowDialog() == DialogResult.OK;
+			using (ValidateMediaMapForm v = new ValidateMediaMapForm(this.Text, "\r\n"+message))
+			{
+				// The user can still go ahead despite the listed errors by confirming the dialog with
+				// OK.
+				return v.ShowDialog() == DialogResult.OK;
+			}
 		}
 
 		private void GetInitialMediaMap()

@@ -14,7 +14,10 @@ namespace Firestreamer.Controls
             // SafeString is applied so a null message does not reach the text box.
             ErrorTextBox.Text = Strings.SafeString(message);
             // Draws the system error icon at a fixed 32 by 32 size.
-            ErrorPictureBox.Image = new Icon(SystemIcons.Error, 32, 32).ToBitmap();
+            using (Icon icon = new Icon(SystemIcons.Error, 32, 32))
+            {
+                ErrorPictureBox.Image = icon.ToBitmap();
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -20,7 +20,7 @@ namespace Firestreamer.Driver
         /// </summary>
         public ChangerElement()
         {
-            // Starts as Unknown until a caller sets the type.
+            // Starts as None until a caller sets the type.
             m_ElementType = ChangerElementType.None;
         }
 

@@ -313,10 +313,9 @@ namespace Firestreamer.Driver
         ms_EventSeverityIcons.Add((Icon)Controller.InvariantResources.GetObject("YellowTriangle-16x16", CultureInfo.InvariantCulture));
         ms_EventSeverityIcons.Add((Icon)Controller.InvariantResources.GetObject("RedCross-16x16", CultureInfo.InvariantCulture));
       }
-      catch
+      finally
       {
         Monitor.Exit(ms_EventSeverityIcons);
-        throw;
       }
     }
  

@@ -141,16 +141,24 @@ namespace Firestreamer.MmcSnapIn
 				// The maximum length comes from the device. The fallback uses the barcode maximum,
 				// so the box still limits input when the device cannot be read.
 				BarcodePrefixTextBox.MaxLength = barcodePrefix.MaximumLength;
+				BarcodePrefixTextBox.ReadOnly = false;
 			}
 			catch (Exception)
 			{
+				// The box is read-only until the prefix is read, so its empty text is never
+				// applied over the device's prefix.
 				BarcodePrefixTextBox.Text = string.Empty;
 				BarcodePrefixTextBox.MaxLength = ChangerMedia.BarcodeMaximumLength;
+				BarcodePrefixTextBox.ReadOnly = true;
 			}
 		}
 
 		private void ApplyBarcodePrefixSettings()
 		{
+			if (BarcodePrefixTextBox.ReadOnly)
+			{
+				return;
+			}
 			BarcodePrefix barcodePrefix = new BarcodePrefix();
 			barcodePrefix.Text = BarcodePrefixTextBox.Text;
 
@@ -166,7 +174,8 @@ namespace Firestreamer.MmcSnapIn
 		}
 
 		/// <summary>
-		/// Returns true only if validation passes and both settings apply. On failure the error is
+		/// Returns true only if validation passes and both settings apply (the barcode prefix only
+		/// where it was read). On failure the error is
 		/// shown, the fields are reloaded from the device, and the page stays open.
 		/// </summary>
 		public bool Apply()

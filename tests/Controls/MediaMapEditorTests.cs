@@ -161,6 +161,7 @@ namespace Firestreamer.Tests.Controls
 				Assert.Equal(new[] { A, B }, Lines(Clipboard.GetText()));
 				editor.Menu("Cut");
 				Assert.Empty(editor.Entries);
+				Assert.True(editor.Map.Dirty);
 				Assert.Equal(new[] { A, B }, Lines(Clipboard.GetText()));
 
 				editor.Menu("Paste");

@@ -32,6 +32,7 @@ namespace Firestreamer.Tests.Driver
 			Assert.Throws<FormatException>(() => new MediaMapCollection(new StringReader("S1|A")));
 			Assert.Throws<FormatException>(() => new MediaMapCollection(new StringReader("S1|A|tape://x")));
 			Assert.Throws<FormatException>(() => new MediaMapCollection(new StringReader("S1|A|file://C:\\a.img*FAST")));
+			Assert.Throws<MediaMapException>(() => ChangerMedia.ParseChangerElement(""));
 		}
 
 		[Fact]
