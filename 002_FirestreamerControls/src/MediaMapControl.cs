@@ -317,6 +317,13 @@ namespace Firestreamer.Controls
         /// </summary>
         private void DataGridView_RowsChanged(object sender, EventArgs e)
         {
+            // Mono's binding source raises no ItemChanged when the grid stores a value, so a
+            // stored value marks the map dirty here.
+            DataGridViewCellEventArgs cellEventArgs = e as DataGridViewCellEventArgs;
+            if (cellEventArgs != null && cellEventArgs.RowIndex >= 0)
+            {
+                this.Dirty = true;
+            }
             for (int i = 0; i < this.DataGridView.Rows.Count; ++i)
             {
                 this.ValidateRow(i);
@@ -484,6 +491,8 @@ namespace Firestreamer.Controls
             }
             catch
             {
+                // Entries read before a line that fails are not pasted either.
+                return;
             }
             
             if (mediaMapCollectionClipboard.Count == 0)

@@ -273,6 +273,14 @@ namespace Firestreamer.MmcSnapIn
 		{
 			try
 			{
+				// A failure to open the device arrives as this event; it is kept for display, as
+				// an initialization failure is.
+				EventUnableToAccessFirestreamer accessEvent = e.DeviceEvent as EventUnableToAccessFirestreamer;
+				if (accessEvent != null)
+				{
+					_DeviceAccessException = accessEvent.Exception;
+				}
+
 				ScopeNodeBase.DeviceNotifyScopeNodes(RootNode, sender, e);
 
 				if (DeviceEventReceived != null)

@@ -372,6 +372,14 @@ namespace Firestreamer.Tests.Controls
 		{
 			using(Editor editor = new Editor(TwoMedia))
 			{
+				// A value typed into a cell is a change.
+				DataGridView grid = editor.Map.DataGridView;
+				grid.CurrentCell = grid.Rows[1].Cells["BarcodeColumn"];
+				grid.BeginEdit(true);
+				grid.EditingControl.Text = "XY0001";
+				Assert.True(grid.EndEdit());
+				Assert.True(editor.Map.Dirty);
+
 				editor.SelectRows(0);
 				editor.Menu("Delete");
 				List<string> messages = new List<string>();
@@ -394,6 +402,10 @@ namespace Firestreamer.Tests.Controls
 				// Text that is no media map pastes nothing and keeps the selected rows.
 				Clipboard.SetText("S1|A|tape://x");
 				editor.SelectRows(0);
+				editor.Menu("Paste");
+				Assert.Equal(new[] { A, B }, editor.Entries);
+				// So does text whose first line parses and a later one does not.
+				Clipboard.SetText("S3||file:///tmp/C.img\r\nS4|A|tape://x\r\n");
 				editor.Menu("Paste");
 				Assert.Equal(new[] { A, B }, editor.Entries);
 
