@@ -34,7 +34,7 @@ namespace CalnoVan.Win32
 
         private readonly ISecurityInformation m_Psi;
         private SIObjectInfoFlags m_Flags;
-        private SiAccess[] m_Access = new SiAccess[0];
+        private SI_ACCESS[] m_Access = new SI_ACCESS[0];
         private string[] m_AccessNames = new string[0];
         private int m_DefaultMask;
         private RawSecurityDescriptor m_SecurityDescriptor;
@@ -106,12 +106,12 @@ namespace CalnoVan.Win32
         /// </summary>
         internal bool ReadObject()
         {
-            IntPtr info = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SiObjectInfo)));
+            IntPtr info = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SI_OBJECT_INFO)));
             try
             {
-                Marshal.StructureToPtr(new SiObjectInfo(), info, false);
+                Marshal.StructureToPtr(new SI_OBJECT_INFO(), info, false);
                 m_Psi.GetObjectInformation(info);
-                SiObjectInfo objectInfo = (SiObjectInfo)Marshal.PtrToStructure(info, typeof(SiObjectInfo));
+                SI_OBJECT_INFO objectInfo = (SI_OBJECT_INFO)Marshal.PtrToStructure(info, typeof(SI_OBJECT_INFO));
                 m_Flags = objectInfo.Flags;
                 Text = "Permissions for " + Marshal.PtrToStringUni(objectInfo.ObjectName);
             }
@@ -125,12 +125,12 @@ namespace CalnoVan.Win32
             IntPtr access;
             int count, defaultAccess;
             m_Psi.GetAccessRights(IntPtr.Zero, (int)SIObjectInfoFlags.EditPerms, out access, out count, out defaultAccess);
-            int size = Marshal.SizeOf(typeof(SiAccess));
-            m_Access = new SiAccess[count];
+            int size = Marshal.SizeOf(typeof(SI_ACCESS));
+            m_Access = new SI_ACCESS[count];
             m_AccessNames = new string[count];
             for (int n = 0; n < count; ++n)
             {
-                m_Access[n] = (SiAccess)Marshal.PtrToStructure(new IntPtr(access.ToInt64() + n * size), typeof(SiAccess));
+                m_Access[n] = (SI_ACCESS)Marshal.PtrToStructure(new IntPtr(access.ToInt64() + n * size), typeof(SI_ACCESS));
                 m_AccessNames[n] = Marshal.PtrToStringUni(m_Access[n].Name);
                 // The basic page lists the general rights only.
                 if ((m_Access[n].Flags & SIAccessFlags.General) != 0)

@@ -67,7 +67,7 @@ namespace Brirerel
 
         void ISecurityInformation.GetObjectInformation(IntPtr objectInfo)
         {
-            SiObjectInfo info = new SiObjectInfo();
+            SI_OBJECT_INFO info = new SI_OBJECT_INFO();
             info.Flags = m_ObjectInfo.Flags;
             info.ObjectName = AllocNativeString(m_ObjectInfo.ObjectName);
             Marshal.StructureToPtr(info, objectInfo, false);
@@ -116,11 +116,11 @@ namespace Brirerel
             EventHandler<SIGetAccessRightsEventArgs> handler = GetAccessRights;
             if (handler != null)
                 handler(this, e);
-            int size = Marshal.SizeOf(typeof(SiAccess));
+            int size = Marshal.SizeOf(typeof(SI_ACCESS));
             access = AllocNative(Math.Max(1, e.Access.Count) * size);
             for (int n = 0; n < e.Access.Count; ++n)
             {
-                SiAccess item = new SiAccess();
+                SI_ACCESS item = new SI_ACCESS();
                 item.Mask = e.Access[n].AccessMask;
                 item.Name = AllocNativeString(e.Access[n].Name);
                 item.Flags = e.Access[n].Flags;

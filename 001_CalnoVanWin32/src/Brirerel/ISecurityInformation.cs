@@ -26,10 +26,10 @@ namespace Brirerel
     }
 
     /// <summary>
-    /// SI_OBJECT_INFO.
+    /// The native record behind SIObjectInfo.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct SiObjectInfo
+    internal struct SI_OBJECT_INFO
     {
         public SIObjectInfoFlags Flags;
         public IntPtr Instance;
@@ -40,10 +40,10 @@ namespace Brirerel
     }
 
     /// <summary>
-    /// SI_ACCESS.
+    /// The native record behind SIAccess.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct SiAccess
+    internal struct SI_ACCESS
     {
         public IntPtr Guid;
         public int Mask;
