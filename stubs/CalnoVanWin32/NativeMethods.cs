@@ -221,13 +221,13 @@ namespace CalnoVan.Win32
         // does not know (a customer code among them) gives ERROR_MR_MID_NOT_FOUND.
         internal static int RtlNtStatusToDosError(int Status)
         {
-            uint status = unchecked((uint)Status);
+            uint code = unchecked((uint)Status);
             int error;
-            if (status == 0)
+            if (code == 0)
                 return 0;
-            if ((status & 0x20000000) == 0 && ((status >> 16) & 0xFFF) == 7)
-                return (int)(status & 0xFFFF);
-            if (s_NtStatusToDosError.TryGetValue(status, out error))
+            if ((code & 0x20000000) == 0 && ((code >> 16) & 0xFFF) == 7)
+                return (int)(code & 0xFFFF);
+            if (s_NtStatusToDosError.TryGetValue(code, out error))
                 return error;
             return (int)WinError.MRMidNotFound;
         }
