@@ -220,10 +220,10 @@ namespace Firestreamer.Controls
 					// form:
 					if (this.MediaMapControl.Dirty && this.MediaMapControl.BindingSource.Count > 0)
 					{
-						string caption = Resources.MediaMapEditorConfirmDiscardOnCloseForm;
+						string message = Resources.MediaMapEditorConfirmDiscardOnCloseForm;
 						DialogResult r = RtlReading.MessageBox(
 							this,
-							caption,
+							message,
 							Resources.MediaMapEditorTitleNoFileName,
 							MessageBoxButtons.YesNo,
 							MessageBoxIcon.Question,
@@ -258,14 +258,14 @@ namespace Firestreamer.Controls
 				return;
 
 			// If the current form has data and is dirty, then confirm the request:
-			string caption;
+			string message;
 			DialogResult r;
 			if (this.MediaMapControl.Dirty && this.MediaMapControl.BindingSource.Count > 0)
 			{
-				caption = Resources.MediaMapEditorConfirmDiscardOnOpenFile;
+				message = Resources.MediaMapEditorConfirmDiscardOnOpenFile;
 				r = RtlReading.MessageBox(
 					this,
-					caption,
+					message,
 					Resources.MediaMapEditorTitleNoFileName,
 					MessageBoxButtons.YesNo,
 					MessageBoxIcon.Question,
@@ -433,11 +433,11 @@ namespace Firestreamer.Controls
 			// also passed in to cap how many media it creates.
 			if (this.AvailableEntriesCount == 0)
 				return;
-			using (CreateFileMediaForm ofm = new CreateFileMediaForm(this.LibraryNumber, this.MediaMapControl.IDeviceNotify, this.IWaitDialog, this.AvailableEntriesCount))
+			using (CreateFileMediaForm createFileMediaForm = new CreateFileMediaForm(this.LibraryNumber, this.MediaMapControl.IDeviceNotify, this.IWaitDialog, this.AvailableEntriesCount))
 			{
-				ofm.HelpRequested += this.CreateFileMediaHelpRequested;
-				ofm.FileMediumCreated += this.createFileMediaForm_FileMediumCreated;
-				ofm.ShowDialog(this);
+				createFileMediaForm.HelpRequested += this.CreateFileMediaHelpRequested;
+				createFileMediaForm.FileMediumCreated += this.createFileMediaForm_FileMediumCreated;
+				createFileMediaForm.ShowDialog(this);
 			}
 		}
 
@@ -603,79 +603,79 @@ namespace Firestreamer.Controls
 			// Step 2. Produce warning and error messages based on that information.
 			// 
 
-			string str;
+			string line;
 
 			StringBuilder sb = new StringBuilder();
 			if (rowErrorCount > 0)
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapRowErrors,
 					rowErrorCount);
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapErrorPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 			if (storageSlotCount > cc.GetStorageSlotCount(libraryNumber))
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapTooManyStorageSlots,
 					storageSlotCount,
 					cc.GetStorageSlotCount(libraryNumber));
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapErrorPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 			if (tapeDriveCount > cc.GetTapeDriveCount(libraryNumber))
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapTooManyTapeDrives,
 					tapeDriveCount,
 					cc.GetTapeDriveCount(libraryNumber));
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapErrorPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 			// Entries must either all carry a changer element number or all leave it unassigned; a
 			// mix of the two is reported as an error.
 			if (unassignedChangerElementCount > 0 && assignedChangerElementCount > 0)
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapMixedNumbering,
 					unassignedChangerElementCount,
 					assignedChangerElementCount);
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapErrorPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 
 			// Errors are appended before warnings, so the errors head the message the user sees.
 			if (tapeDriveCount > 0)
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapTapeDrivesNotRecommended,
 					tapeDriveCount);
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapWarningPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 
@@ -687,30 +687,30 @@ namespace Firestreamer.Controls
 				freeSlotCount = 0;
 			if (freeSlotCount < tapeDriveCount)
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapFreeSlotCountLessThanDriveCount,
 					freeSlotCount,
 					tapeDriveCount);
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapWarningPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 
 			if (barcodeCount > 0)
 			{
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapBarcodesNotRecommended,
 					barcodeCount);
-				str = string.Format(
+				line = string.Format(
 					CultureInfo.CurrentCulture,
 					Resources.ValidateMediaMapWarningPrefix,
-					str);
-				sb.AppendLine(str);
+					line);
+				sb.AppendLine(line);
 				sb.AppendLine();
 			}
 
@@ -775,10 +775,10 @@ namespace Firestreamer.Controls
 			// without any offer to save it.
 			if (this.MediaMapControl.Dirty && this.MediaMapFile != null && this.MediaMapControl.BindingSource.Count > 0)
 			{
-				string caption = string.Format(CultureInfo.CurrentCulture, Resources.MediaMapEditorAskToSaveFileBeforeApply, Path.GetFileName(this.MediaMapFile));
+				string message = string.Format(CultureInfo.CurrentCulture, Resources.MediaMapEditorAskToSaveFileBeforeApply, Path.GetFileName(this.MediaMapFile));
 				r = RtlReading.MessageBox(
 					this,
-					caption,
+					message,
 					Resources.MediaMapEditorTitleNoFileName,
 					MessageBoxButtons.YesNo,
 					MessageBoxIcon.Question,
@@ -810,10 +810,10 @@ namespace Firestreamer.Controls
 			catch (Exception ex)
 			{
 				// Tell the user why loading media from the media map failed.
-				string str = string.Format(CultureInfo.CurrentCulture, Resources.MediaMapEditorUnableToApplyMediaMap, this.LibraryNumber, ex.Message);
+				string msg = string.Format(CultureInfo.CurrentCulture, Resources.MediaMapEditorUnableToApplyMediaMap, this.LibraryNumber, ex.Message);
 				RtlReading.MessageBox(
 					this,
-					str,
+					msg,
 					Controller.Resources.GetString("LoadMediaDialogTitle"),
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
