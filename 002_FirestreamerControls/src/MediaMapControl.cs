@@ -235,16 +235,16 @@ namespace Firestreamer.Controls
             // The medium's sequence number is used as a direct index into the map. The entry found
             // there is then checked against the full id, so a stale or mismatched id returns null
             // instead of the wrong entry.
-            int librarySequenceNumber = mediumId.MediumSequenceNumber;
+            int mediumSequenceNumber = mediumId.MediumSequenceNumber;
             // This reads MediaMap.Count, so it expects a MediaMapCollection to be bound. A
             // negative sequence number is not rejected here, so only a Valid id guards the
             // indexer.
-            if (!mediumId.Valid || librarySequenceNumber >= this.MediaMap.Count)
+            if (!mediumId.Valid || mediumSequenceNumber >= this.MediaMap.Count)
             {
                 return null;
             }
             
-            MediaMapEntry mediaMapEntry = this.MediaMap[librarySequenceNumber];
+            MediaMapEntry mediaMapEntry = this.MediaMap[mediumSequenceNumber];
             if (mediaMapEntry.MediumId != mediumId)
             {
                 return null;

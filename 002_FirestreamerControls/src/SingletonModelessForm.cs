@@ -60,10 +60,10 @@ namespace Firestreamer.Controls
 				ActiveInstances.Remove(GetType());
 			}
 			// Focus returns to the parent or owner window; a null handle means there is none.
-			IntPtr hr = Win32Api.GetParentOrOwner(Handle);
-			if (!hr.IsNull())
+			IntPtr parentOrOwner = Win32Api.GetParentOrOwner(Handle);
+			if (!parentOrOwner.IsNull())
 			{
-				Win32Api.SetForegroundWindow(hr);
+				Win32Api.SetForegroundWindow(parentOrOwner);
 			}
 		}
 
