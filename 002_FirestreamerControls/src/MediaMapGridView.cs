@@ -69,9 +69,7 @@ namespace Firestreamer.Controls
                     textSb.AppendLine(entry.ToMediaMapString(true));
             }
 
-            string t = textSb.ToString();
-
-            return new DataObject(t);
+            return new DataObject(textSb.ToString());
         }
     }
 }
