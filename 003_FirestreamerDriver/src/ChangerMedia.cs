@@ -159,7 +159,7 @@ namespace Firestreamer.Driver
 		public static ChangerElement ParseChangerElement(string value)
 		{
 			string[] strArray;
-			int num;
+			int elementNumber;
 			ChangerElement element = new ChangerElement();
 			if (value.Length > 0)
 			{
@@ -171,57 +171,57 @@ namespace Firestreamer.Driver
 				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
 					Controller.Resources.GetString("MediaMapUnknownChangerElementType"), objArray2));
 			}
-			string str = value.Substring(1);
-			if (str.Equals("*"))
+			string numberText = value.Substring(1);
+			if (numberText.Equals("*"))
 			{
 				element.ElementNumber = null;
 				return element;
 			}
-			if (!Int32.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out num))
+			if (!Int32.TryParse(numberText, NumberStyles.Integer, CultureInfo.InvariantCulture, out elementNumber))
 			{
 				strArray = new string[] { value };
 				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
 					Controller.Resources.GetString("MediaMapInvalidChangerElementNumber"), strArray));
 			}
-			element.ElementNumber = num;
+			element.ElementNumber = elementNumber;
 			return element;
 		}
 		public static MediumUri ParseMediumUri(string value)
 		{
 			string[] strArray2;
-			int num, num2, part;
+			int start, separatorIndex, part;
 			MediumUri mediumUri = new MediumUri();
-			num = 0;
+			start = 0;
 			part = 0;
 			do
 			{
-				string str;
+				string partText;
 				List<string> options;
 				// Options are split on every '*', so a medium name cannot itself contain '*'.
-				num2 = value.IndexOf(MediumUriOptionSeparator, num);
-				if (num2 < 0)
+				separatorIndex = value.IndexOf(MediumUriOptionSeparator, start);
+				if (separatorIndex < 0)
 				{
-					str = value.Substring(num);
-					num = -1;
+					partText = value.Substring(start);
+					start = -1;
 				}
 				else
 				{
-					str = value.Substring(num, num2 - num);
-					num = num2 + 1;
+					partText = value.Substring(start, separatorIndex - start);
+					start = separatorIndex + 1;
 				}
-				str = str.Trim();
+				partText = partText.Trim();
 				options = null;
 				if (part == 0)
 				{
-					if (str.StartsWith(FileMediaUriPrefix, StringComparison.OrdinalIgnoreCase))
+					if (partText.StartsWith(FileMediaUriPrefix, StringComparison.OrdinalIgnoreCase))
 					{
 						mediumUri.MediumUriType = MediumUriType.FileMedia;
 						string fileMediaUriPrefix = FileMediaUriPrefix;
-						mediumUri.MediumName = str.Substring(fileMediaUriPrefix.Length);
+						mediumUri.MediumName = partText.Substring(fileMediaUriPrefix.Length);
 					}
 					else
 					{
-						if (!str.StartsWith(MediaDriveUriPrefix, StringComparison.OrdinalIgnoreCase))
+						if (!partText.StartsWith(MediaDriveUriPrefix, StringComparison.OrdinalIgnoreCase))
 						{
 							strArray2 = new string[] { value };
 							throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
@@ -229,7 +229,7 @@ namespace Firestreamer.Driver
 						}
 						mediumUri.MediumUriType = MediumUriType.DriveMedia;
 						string mediaDriveUriPrefix = MediaDriveUriPrefix;
-						mediumUri.MediumName = str.Substring(mediaDriveUriPrefix.Length);
+						mediumUri.MediumName = partText.Substring(mediaDriveUriPrefix.Length);
 					}
 				}
 				else
@@ -240,7 +240,7 @@ namespace Firestreamer.Driver
 					{
 						options = new List<string>();
 					}
-					options.Add(str);
+					options.Add(partText);
 				}
 				if (options != null)
 				{
@@ -248,7 +248,7 @@ namespace Firestreamer.Driver
 				}
 				part++;
 			}
-			while (num >= 0);
+			while (start >= 0);
 			return mediumUri;
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -262,7 +262,7 @@ namespace Firestreamer.Driver
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool IsBarcodeValid(string value)
 		{
-			int num;
+			int index;
 			int length;
 			if (value == null)
 			{
@@ -281,9 +281,9 @@ namespace Firestreamer.Driver
 			{
 				return false;
 			}
-			for (num = 0; num < length; num++)
+			for (index = 0; index < length; index++)
 			{
-				if (!ChangerMedia.IsBarcodeChar(value[num]))
+				if (!ChangerMedia.IsBarcodeChar(value[index]))
 				{
 					return false;
 				}
@@ -296,44 +296,44 @@ namespace Firestreamer.Driver
 		/// </summary>
 		public static void EnsureValidBarcode(TextBoxBase textBox, [MarshalAs(UnmanagedType.U1)] bool allowForcedEmptyBarcode)
 		{
-			char[] array;
-			int num, num2, num3, num4;
+			char[] filtered;
+			int filteredLength, upper, newLength, index;
 			int selectionStart = textBox.SelectionStart;
-			string str = textBox.Text;
-			array = new char[str.Length];
-			num = 0;
-			bool flag = false;
-			for (num4 = 0; num4 < str.Length; num4++)
+			string text = textBox.Text;
+			filtered = new char[text.Length];
+			filteredLength = 0;
+			bool forcedEmpty = false;
+			for (index = 0; index < text.Length; index++)
 			{
-				num2 = Char.ToUpperInvariant(str[num4]);
+				upper = Char.ToUpperInvariant(text[index]);
 				// A leading '-' is kept only as the first character, and once it is kept every
 				// later character is dropped, so the field can hold only the empty-barcode marker.
-				if (allowForcedEmptyBarcode && ((num4 == 0) && (num2 == '-')))
+				if (allowForcedEmptyBarcode && ((index == 0) && (upper == '-')))
 				{
-					flag = true;
-					array[num++] = '-';
+					forcedEmpty = true;
+					filtered[filteredLength++] = '-';
 				}
-				else if (!flag && ChangerMedia.IsBarcodeChar((char)num2))
+				else if (!forcedEmpty && ChangerMedia.IsBarcodeChar((char)upper))
 				{
-					array[num++] = (char)num2;
+					filtered[filteredLength++] = (char)upper;
 				}
-				else if (selectionStart > num)
+				else if (selectionStart > filteredLength)
 				{
 					selectionStart--;
 				}
 			}
 			// Text is cut to 36 characters only after filtering, so invalid characters never take
 			// up room in the limit.
-			num3 = num;
-			if (num3 > 0x24)
+			newLength = filteredLength;
+			if (newLength > 0x24)
 			{
-				num3 = 0x24;
+				newLength = 0x24;
 			}
-			textBox.Text = new string(array, 0, num3);
+			textBox.Text = new string(filtered, 0, newLength);
 			// The caret is clamped because truncation can leave it past the end of the new text.
-			if (selectionStart > num3)
+			if (selectionStart > newLength)
 			{
-				selectionStart = num3;
+				selectionStart = newLength;
 			}
 			textBox.SelectionStart = selectionStart;
 			textBox.SelectionLength = 0;
@@ -347,28 +347,28 @@ namespace Firestreamer.Driver
 		private static void ParseMediumUriOptions(MediumUri mediumUri, List<string> options)
 		{
 			string[] strArray;
-			string str;
-			int num, num2;
-			for (num = 0; num < options.Count; num++)
+			string option;
+			int index, sizeMegabytes;
+			for (index = 0; index < options.Count; index++)
 			{
-				str = options[num];
-				if (str.Equals(ReadOnlyMediumUriOption, StringComparison.OrdinalIgnoreCase))
+				option = options[index];
+				if (option.Equals(ReadOnlyMediumUriOption, StringComparison.OrdinalIgnoreCase))
 				{
 					mediumUri.ReadOnlyMedium = true;
 				}
-				else if (str.Equals(AutoCreatedMediumUriOption, StringComparison.OrdinalIgnoreCase))
+				else if (option.Equals(AutoCreatedMediumUriOption, StringComparison.OrdinalIgnoreCase))
 				{
 					mediumUri.AutoCreatedMedium = true;
 				}
-				else if (str.Length > 0)
+				else if (option.Length > 0)
 				{
-					if (!Int32.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out num2))
+					if (!Int32.TryParse(option, NumberStyles.Integer, CultureInfo.InvariantCulture, out sizeMegabytes))
 					{
-						strArray = new string[] { str };
+						strArray = new string[] { option };
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
 							Controller.Resources.GetString("MediaMapUnknownMediumUriOption"), strArray));
 					}
-					mediumUri.MediumMaximumSizeMegabytes = num2;
+					mediumUri.MediumMaximumSizeMegabytes = sizeMegabytes;
 				}
 			}
 		} // ParseMediumUriOptions
