@@ -269,9 +269,8 @@ namespace Firestreamer.Driver
 				return false;
 			}
 			length = value.Length;
-			// 0x24 is 36, the same limit as BarcodeMaximumLength; an empty string is not a valid
-			// barcode.
-			if ((length == 0) || (length > 0x24))
+			// An empty string is not a valid barcode.
+			if ((length == 0) || (length > BarcodeMaximumLength))
 			{
 				return false;
 			}
@@ -325,9 +324,9 @@ namespace Firestreamer.Driver
 			// Text is cut to 36 characters only after filtering, so invalid characters never take
 			// up room in the limit.
 			newLength = filteredLength;
-			if (newLength > 0x24)
+			if (newLength > BarcodeMaximumLength)
 			{
-				newLength = 0x24;
+				newLength = BarcodeMaximumLength;
 			}
 			textBox.Text = new string(filtered, 0, newLength);
 			// The caret is clamped because truncation can leave it past the end of the new text.
