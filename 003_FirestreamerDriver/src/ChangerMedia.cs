@@ -216,8 +216,7 @@ namespace Firestreamer.Driver
 					if (partText.StartsWith(FileMediaUriPrefix, StringComparison.OrdinalIgnoreCase))
 					{
 						mediumUri.MediumUriType = MediumUriType.FileMedia;
-						string fileMediaUriPrefix = FileMediaUriPrefix;
-						mediumUri.MediumName = partText.Substring(fileMediaUriPrefix.Length);
+						mediumUri.MediumName = partText.Substring(FileMediaUriPrefix.Length);
 					}
 					else
 					{
@@ -228,8 +227,7 @@ namespace Firestreamer.Driver
 								Controller.Resources.GetString("MediaMapUnknownMediumUriType"), strArray2));
 						}
 						mediumUri.MediumUriType = MediumUriType.DriveMedia;
-						string mediaDriveUriPrefix = MediaDriveUriPrefix;
-						mediumUri.MediumName = partText.Substring(mediaDriveUriPrefix.Length);
+						mediumUri.MediumName = partText.Substring(MediaDriveUriPrefix.Length);
 					}
 				}
 				else
@@ -296,7 +294,8 @@ namespace Firestreamer.Driver
 		public static void EnsureValidBarcode(TextBoxBase textBox, [MarshalAs(UnmanagedType.U1)] bool allowForcedEmptyBarcode)
 		{
 			char[] filtered;
-			int filteredLength, upper, newLength, index;
+			int filteredLength, newLength, index;
+			char upper;
 			int selectionStart = textBox.SelectionStart;
 			string text = textBox.Text;
 			filtered = new char[text.Length];
@@ -312,9 +311,9 @@ namespace Firestreamer.Driver
 					forcedEmpty = true;
 					filtered[filteredLength++] = '-';
 				}
-				else if (!forcedEmpty && ChangerMedia.IsBarcodeChar((char)upper))
+				else if (!forcedEmpty && ChangerMedia.IsBarcodeChar(upper))
 				{
-					filtered[filteredLength++] = (char)upper;
+					filtered[filteredLength++] = upper;
 				}
 				else if (selectionStart > filteredLength)
 				{
