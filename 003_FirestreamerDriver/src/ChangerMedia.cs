@@ -255,7 +255,7 @@ namespace Firestreamer.Driver
 			// The subtraction wraps below zero to a large unsigned value, so one unsigned
 			// comparison per range checks both bounds: 'A'..'Z' and '0'..'9', plus underscore;
 			// lowercase letters are rejected.
-			return (((ushort)((value - 'A') % 65536)) <= 25) || ((((ushort)((value - '0') % 65536)) <= 9) || (value == '_'));
+			return ((ushort)(value - 'A') <= 25) || (((ushort)(value - '0') <= 9) || (value == '_'));
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool IsBarcodeValid(string value)
