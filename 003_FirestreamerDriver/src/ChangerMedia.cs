@@ -158,7 +158,6 @@ namespace Firestreamer.Driver
 		/// </summary>
 		public static ChangerElement ParseChangerElement(string value)
 		{
-			string[] strArray;
 			int elementNumber;
 			ChangerElement element = new ChangerElement();
 			if (value.Length > 0)
@@ -167,9 +166,8 @@ namespace Firestreamer.Driver
 			}
 			if (element.ElementType.Equals(ChangerElementType.None))
 			{
-				object[] objArray2 = new object[] { value };
 				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-					Controller.Resources.GetString("MediaMapUnknownChangerElementType"), objArray2));
+					Controller.Resources.GetString("MediaMapUnknownChangerElementType"), value));
 			}
 			string numberText = value.Substring(1);
 			if (numberText.Equals("*"))
@@ -179,16 +177,14 @@ namespace Firestreamer.Driver
 			}
 			if (!Int32.TryParse(numberText, NumberStyles.Integer, CultureInfo.InvariantCulture, out elementNumber))
 			{
-				strArray = new string[] { value };
 				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-					Controller.Resources.GetString("MediaMapInvalidChangerElementNumber"), strArray));
+					Controller.Resources.GetString("MediaMapInvalidChangerElementNumber"), value));
 			}
 			element.ElementNumber = elementNumber;
 			return element;
 		}
 		public static MediumUri ParseMediumUri(string value)
 		{
-			string[] strArray2;
 			int start, separatorIndex, part;
 			MediumUri mediumUri = new MediumUri();
 			start = 0;
@@ -222,9 +218,8 @@ namespace Firestreamer.Driver
 					{
 						if (!partText.StartsWith(MediaDriveUriPrefix, StringComparison.OrdinalIgnoreCase))
 						{
-							strArray2 = new string[] { value };
 							throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-								Controller.Resources.GetString("MediaMapUnknownMediumUriType"), strArray2));
+								Controller.Resources.GetString("MediaMapUnknownMediumUriType"), value));
 						}
 						mediumUri.MediumUriType = MediumUriType.DriveMedia;
 						mediumUri.MediumName = partText.Substring(MediaDriveUriPrefix.Length);
@@ -344,7 +339,6 @@ namespace Firestreamer.Driver
 		/// </summary>
 		private static void ParseMediumUriOptions(MediumUri mediumUri, List<string> options)
 		{
-			string[] strArray;
 			string option;
 			int index, sizeMegabytes;
 			for (index = 0; index < options.Count; index++)
@@ -362,9 +356,8 @@ namespace Firestreamer.Driver
 				{
 					if (!Int32.TryParse(option, NumberStyles.Integer, CultureInfo.InvariantCulture, out sizeMegabytes))
 					{
-						strArray = new string[] { option };
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-							Controller.Resources.GetString("MediaMapUnknownMediumUriOption"), strArray));
+							Controller.Resources.GetString("MediaMapUnknownMediumUriOption"), option));
 					}
 					mediumUri.MediumMaximumSizeMegabytes = sizeMegabytes;
 				}

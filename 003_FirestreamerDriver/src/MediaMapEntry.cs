@@ -22,9 +22,6 @@ namespace Firestreamer.Driver
 		/// </summary>
 		public MediaMapEntry(string line)
 		{
-			string[] strArray2;
-			string[] strArray7;
-			string[] strArray8;
 			int num, num2, fieldIndex;
 			if (line == null)
 			{
@@ -70,16 +67,14 @@ namespace Firestreamer.Driver
 						{
 							break;
 						}
-						strArray7 = new string[] { str };
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-							Controller.Resources.GetString("MediaMapUnknownLineField"), strArray7));
+							Controller.Resources.GetString("MediaMapUnknownLineField"), str));
 					}
 					// The medium id is parsed as hex without a "0x" prefix, so "1A" gives 26.
 					if (!Int32.TryParse(str, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out num3))
 					{
-						strArray2 = new string[] { str };
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-							Controller.Resources.GetString("MediaMapInvalidMediumId"), strArray2));
+							Controller.Resources.GetString("MediaMapInvalidMediumId"), str));
 					}
 					mediumId = new MediumId(num3);
 				}
@@ -90,9 +85,8 @@ namespace Firestreamer.Driver
 			// barcode or URI field is missing.
 			if (fieldIndex < 3)
 			{
-				strArray8 = new string[] { Strings.LeftEllipsis(line, 30) };
 				throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-					Controller.Resources.GetString("MediaMapIncorrectNumberOfLineFields"), strArray8));
+					Controller.Resources.GetString("MediaMapIncorrectNumberOfLineFields"), Strings.LeftEllipsis(line, 30)));
 			}
 		} // Constructor(string line)
 
@@ -281,9 +275,8 @@ namespace Firestreamer.Driver
 				case ChangerElementType.TapeDrive:
 					return null;
 			}
-			object[] args = new object[] { element.ElementType };
 			return String.Format(CultureInfo.CurrentCulture,
-				Controller.Resources.GetString("MediaMapEntryValidateUnknownChangerElementType"), args);
+				Controller.Resources.GetString("MediaMapEntryValidateUnknownChangerElementType"), element.ElementType);
 		} // ValidateChangerElementType
 
 		public string ValidateChangerElementNumber(int libraryNumber, ChangerConfiguration changerConfiguration)
@@ -315,8 +308,7 @@ namespace Firestreamer.Driver
 			{
 				return null;
 			}
-			object[] args = new object[] { 1, num };
-			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString(str), args);
+			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString(str), 1, num);
 		} // ValidateChangerElementNumber
 
 		[SuppressMessage("Microsoft.Design", "CA1055:UriReturnValuesShouldNotBeStrings")]
@@ -329,9 +321,8 @@ namespace Firestreamer.Driver
 				case MediumUriType.DriveMedia:
 					return null;
 			}
-			object[] args = new object[] { mediumUri.MediumUriType };
 			return String.Format(CultureInfo.CurrentCulture,
-				Controller.Resources.GetString("MediaMapEntryValidateUnknownMediumUriType"), args);
+				Controller.Resources.GetString("MediaMapEntryValidateUnknownMediumUriType"), mediumUri.MediumUriType);
 		} // ValidateMediumUriType
 
 		public string ValidateMediumName()
@@ -406,9 +397,8 @@ namespace Firestreamer.Driver
 
 				case MediumUriType.DriveMedia:
 					{
-						object[] args = new object[0];
 						return String.Format(CultureInfo.CurrentCulture,
-							Controller.Resources.GetString("MediaMapEntryValidateAutoCreatedMedium"), args);
+							Controller.Resources.GetString("MediaMapEntryValidateAutoCreatedMedium"));
 					}
 			}
 			throw new NotImplementedException();
@@ -438,15 +428,13 @@ namespace Firestreamer.Driver
 					}
 					// The numbers shown in the message are the file-size limits, 20 and 8388607
 					// MB.
-					object[] args = new object[] { 20, 0x7fffff };
 					return String.Format(CultureInfo.CurrentCulture,
-						Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeRange"), args);
+						Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeRange"), 20, 0x7fffff);
 
 				case MediumUriType.DriveMedia:
 					{
-						object[] objArray2 = new object[0];
 						return String.Format(CultureInfo.CurrentCulture,
-							Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeNotApplicable"), objArray2);
+							Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeNotApplicable"));
 					}
 			}
 			throw new NotImplementedException();
@@ -464,8 +452,7 @@ namespace Firestreamer.Driver
 			{
 				return null;
 			}
-			object[] args = new object[0];
-			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString("MediaMapEntryValidateBarcode"), args);
+			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString("MediaMapEntryValidateBarcode"));
 		} // ValidateMediumBarcode
 	} // MediaMapEntry
 } // namespace Firestreamer.Driver
