@@ -22,65 +22,65 @@ namespace Firestreamer.Driver
 		/// </summary>
 		public MediaMapEntry(string line)
 		{
-			int num, num2, fieldIndex;
+			int start, separatorIndex, fieldIndex;
 			if (line == null)
 			{
 				throw new ArgumentNullException("line");
 			}
 			line = line.Trim();
-			num = 0;
+			start = 0;
 			fieldIndex = 0;
 			do
 			{
-				string str;
-				num2 = line.IndexOf(ChangerMedia.MediaMapSeparator, num);
-				if (num2 < 0)
+				string field;
+				separatorIndex = line.IndexOf(ChangerMedia.MediaMapSeparator, start);
+				if (separatorIndex < 0)
 				{
-					str = line.Substring(num);
-					num = -1;
+					field = line.Substring(start);
+					start = -1;
 				}
 				else
 				{
-					str = line.Substring(num, (num2 - num));
-					num = num2 + 1;
+					field = line.Substring(start, (separatorIndex - start));
+					start = separatorIndex + 1;
 				}
-				str = str.Trim();
+				field = field.Trim();
 				if (fieldIndex == 0)
 				{
-					element = ChangerMedia.ParseChangerElement(str);
+					element = ChangerMedia.ParseChangerElement(field);
 				}
 				else if (fieldIndex == 1)
 				{
-					barcode = str;
+					barcode = field;
 				}
 				else if (fieldIndex == 2)
 				{
-					mediumUri = ChangerMedia.ParseMediumUri(str);
+					mediumUri = ChangerMedia.ParseMediumUri(field);
 				}
 				else
 				{
-					int num3;
+					int id;
 					if (fieldIndex != 3)
 					{
 						string comment = ChangerMedia.MediaMapComment;
-						if (str.StartsWith(comment, StringComparison.OrdinalIgnoreCase))
+						if (field.StartsWith(comment, StringComparison.OrdinalIgnoreCase))
 						{
 							break;
 						}
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-							Controller.Resources.GetString("MediaMapUnknownLineField"), str));
+							Controller.Resources.GetString("MediaMapUnknownLineField"), field));
 					}
 					// The medium id is parsed as hex without a "0x" prefix, so "1A" gives 26.
-					if (!Int32.TryParse(str, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out num3))
+					if (!Int32.TryParse(field, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out id))
 					{
 						throw new MediaMapException(String.Format(CultureInfo.InvariantCulture,
-							Controller.Resources.GetString("MediaMapInvalidMediumId"), str));
+							Controller.Resources.GetString("MediaMapInvalidMediumId"), field));
 					}
-					mediumId = new MediumId(num3);
+					mediumId = new MediumId(id);
 				}
 				fieldIndex++;
 			}
-			while (num >= 0);
+			while (start >= 0);
 			// fieldIndex counts the fields consumed, so fewer than three means the element,
 			// barcode or URI field is missing.
 			if (fieldIndex < 3)
@@ -203,15 +203,15 @@ namespace Firestreamer.Driver
 		/// </summary>
 		public string ToMediaMapString([MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
 		{
-			StringBuilder str = new StringBuilder();
+			StringBuilder text = new StringBuilder();
 			ChangerElement element = this.element;
-			str.Append(ChangerMedia.ToMediaMapString(element, defaultInvalidValues));
-			str.Append(ChangerMedia.MediaMapSeparator);
-			str.Append(barcode);
-			str.Append(ChangerMedia.MediaMapSeparator);
+			text.Append(ChangerMedia.ToMediaMapString(element, defaultInvalidValues));
+			text.Append(ChangerMedia.MediaMapSeparator);
+			text.Append(barcode);
+			text.Append(ChangerMedia.MediaMapSeparator);
 			MediumUri mediumUri = this.mediumUri;
-			str.Append(mediumUri.ToMediaMapString(defaultInvalidValues));
-			return str.ToString();
+			text.Append(mediumUri.ToMediaMapString(defaultInvalidValues));
+			return text.ToString();
 		}
 
 		/// <summary>
@@ -227,43 +227,43 @@ namespace Firestreamer.Driver
 				libraryNumber = 1;
 				changerConfiguration = ChangerConfiguration.Dummy;
 			}
-			StringBuilder str = new StringBuilder();
-			string str2 = ValidateChangerElementType();
-			if (str2 != null)
+			StringBuilder errors = new StringBuilder();
+			string error = ValidateChangerElementType();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateChangerElementNumber(libraryNumber, changerConfiguration);
-			if (str2 != null)
+			error = ValidateChangerElementNumber(libraryNumber, changerConfiguration);
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateMediumUriType();
-			if (str2 != null)
+			error = ValidateMediumUriType();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateMediumName();
-			if (str2 != null)
+			error = ValidateMediumName();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateAutoCreatedMedium();
-			if (str2 != null)
+			error = ValidateAutoCreatedMedium();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateMediumMaximumSize();
-			if (str2 != null)
+			error = ValidateMediumMaximumSize();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			str2 = ValidateMediumBarcode();
-			if (str2 != null)
+			error = ValidateMediumBarcode();
+			if (error != null)
 			{
-				str.AppendLine(str2);
+				errors.AppendLine(error);
 			}
-			return str.ToString();
+			return errors.ToString();
 		} // Validate
 
 		public string ValidateChangerElementType()
@@ -281,8 +281,8 @@ namespace Firestreamer.Driver
 
 		public string ValidateChangerElementNumber(int libraryNumber, ChangerConfiguration changerConfiguration)
 		{
-			int num;
-			string str;
+			int elementCount;
+			string key;
 			// A "*" element number, or an element of type None, passes; only a concrete number is
 			// checked against the range 1..count of the library.
 			if (!element.ElementNumber.HasValue)
@@ -294,21 +294,21 @@ namespace Firestreamer.Driver
 				case ChangerElementType.None:
 					return null;
 				case ChangerElementType.StorageSlot:
-					num = changerConfiguration.GetStorageSlotCount(libraryNumber);
-					str = "MediaMapEntryValidateStorageSlotNumber";
+					elementCount = changerConfiguration.GetStorageSlotCount(libraryNumber);
+					key = "MediaMapEntryValidateStorageSlotNumber";
 					break;
 				case ChangerElementType.TapeDrive:
-					num = changerConfiguration.GetTapeDriveCount(libraryNumber);
-					str = "MediaMapEntryValidateTapeDriveNumber";
+					elementCount = changerConfiguration.GetTapeDriveCount(libraryNumber);
+					key = "MediaMapEntryValidateTapeDriveNumber";
 					break;
 				default:
 					throw new NotImplementedException();
 			}
-			if ((element.ElementNumber >= 1) && (element.ElementNumber <= num))
+			if ((element.ElementNumber >= 1) && (element.ElementNumber <= elementCount))
 			{
 				return null;
 			}
-			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString(str), 1, num);
+			return String.Format(CultureInfo.CurrentCulture, Controller.Resources.GetString(key), 1, elementCount);
 		} // ValidateChangerElementNumber
 
 		[SuppressMessage("Microsoft.Design", "CA1055:UriReturnValuesShouldNotBeStrings")]
@@ -342,13 +342,13 @@ namespace Firestreamer.Driver
 					{
 						try
 						{
-							string str = Path.GetFileNameWithoutExtension(this.mediumUri.MediumName).ToUpper(CultureInfo.CurrentCulture);
-							int num = str.IndexOf('.');
-							if (num >= 0)
+							string fileBarcode = Path.GetFileNameWithoutExtension(this.mediumUri.MediumName).ToUpper(CultureInfo.CurrentCulture);
+							int dotIndex = fileBarcode.IndexOf('.');
+							if (dotIndex >= 0)
 							{
-								str = str.Substring(0, num);
+								fileBarcode = fileBarcode.Substring(0, dotIndex);
 							}
-							if (!Strings.IsEmpty(str) && ChangerMedia.IsBarcodeValid(str))
+							if (!Strings.IsEmpty(fileBarcode) && ChangerMedia.IsBarcodeValid(fileBarcode))
 							{
 								return null;
 							}
