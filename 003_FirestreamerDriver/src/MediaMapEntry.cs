@@ -62,8 +62,7 @@ namespace Firestreamer.Driver
 					int id;
 					if (fieldIndex != 3)
 					{
-						string comment = ChangerMedia.MediaMapComment;
-						if (field.StartsWith(comment, StringComparison.OrdinalIgnoreCase))
+						if (field.StartsWith(ChangerMedia.MediaMapComment, StringComparison.OrdinalIgnoreCase))
 						{
 							break;
 						}
@@ -94,8 +93,7 @@ namespace Firestreamer.Driver
 		{
 			element = new ChangerElement();
 			mediumUri = new MediumUri();
-			string empty = String.Empty;
-			barcode = empty;
+			barcode = String.Empty;
 		} // Constructor()
 
 		public ChangerElement ChangerElement
@@ -204,12 +202,10 @@ namespace Firestreamer.Driver
 		public string ToMediaMapString([MarshalAs(UnmanagedType.U1)] bool defaultInvalidValues)
 		{
 			StringBuilder text = new StringBuilder();
-			ChangerElement element = this.element;
 			text.Append(ChangerMedia.ToMediaMapString(element, defaultInvalidValues));
 			text.Append(ChangerMedia.MediaMapSeparator);
 			text.Append(barcode);
 			text.Append(ChangerMedia.MediaMapSeparator);
-			MediumUri mediumUri = this.mediumUri;
 			text.Append(mediumUri.ToMediaMapString(defaultInvalidValues));
 			return text.ToString();
 		}
@@ -268,7 +264,6 @@ namespace Firestreamer.Driver
 
 		public string ValidateChangerElementType()
 		{
-			ChangerElement element = this.element;
 			switch (element.ElementType)
 			{
 				case ChangerElementType.StorageSlot:
@@ -314,7 +309,6 @@ namespace Firestreamer.Driver
 		[SuppressMessage("Microsoft.Design", "CA1055:UriReturnValuesShouldNotBeStrings")]
 		public string ValidateMediumUriType()
 		{
-			MediumUri mediumUri = this.mediumUri;
 			switch (mediumUri.MediumUriType)
 			{
 				case MediumUriType.FileMedia:
@@ -328,7 +322,6 @@ namespace Firestreamer.Driver
 		public string ValidateMediumName()
 		{
 			string key;
-			MediumUri mediumUri = this.mediumUri;
 			switch (mediumUri.MediumUriType)
 			{
 				case MediumUriType.None:
@@ -338,11 +331,11 @@ namespace Firestreamer.Driver
 					// A file medium needs an absolute path, and its file name up to the first dot
 					// must be a valid barcode, so "C:\\v\\ABC1.x.img" is checked as "ABC1". Path
 					// errors are treated as invalid names.
-					if (!Strings.IsEmpty(mediumUri.MediumName) && !Win32Api.PathIsRelative(this.mediumUri.MediumName))
+					if (!Strings.IsEmpty(mediumUri.MediumName) && !Win32Api.PathIsRelative(mediumUri.MediumName))
 					{
 						try
 						{
-							string fileBarcode = Path.GetFileNameWithoutExtension(this.mediumUri.MediumName).ToUpper(CultureInfo.CurrentCulture);
+							string fileBarcode = Path.GetFileNameWithoutExtension(mediumUri.MediumName).ToUpper(CultureInfo.CurrentCulture);
 							int dotIndex = fileBarcode.IndexOf('.');
 							if (dotIndex >= 0)
 							{
@@ -363,11 +356,11 @@ namespace Firestreamer.Driver
 				case MediumUriType.DriveMedia:
 					// A drive name is accepted if it is longer than 3 characters, or if it has
 					// exactly 2 characters and starts with a drive letter, as in "E:".
-					if (!Strings.IsEmpty(mediumUri.MediumName) && (this.mediumUri.MediumName.Length > 3))
+					if (!Strings.IsEmpty(mediumUri.MediumName) && (mediumUri.MediumName.Length > 3))
 					{
 						return null;
 					}
-					if ((this.mediumUri.MediumName.Length == 2) && this.mediumUri.MediumName.StartsWithDriveLetter())
+					if ((mediumUri.MediumName.Length == 2) && mediumUri.MediumName.StartsWithDriveLetter())
 					{
 						return null;
 					}
@@ -384,7 +377,6 @@ namespace Firestreamer.Driver
 
 		public string ValidateAutoCreatedMedium()
 		{
-			MediumUri mediumUri = this.mediumUri;
 			if (!mediumUri.AutoCreatedMedium)
 			{
 				return null;
@@ -406,8 +398,6 @@ namespace Firestreamer.Driver
 
 		public string ValidateMediumMaximumSize()
 		{
-			int? nullable;
-			MediumUri mediumUri = this.mediumUri;
 			if (!mediumUri.MediumMaximumSizeMegabytes.HasValue)
 			{
 				return null;
@@ -420,8 +410,7 @@ namespace Firestreamer.Driver
 				case MediumUriType.FileMedia:
 					if (mediumUri.MediumMaximumSizeMegabytes >= ChangerMedia.FileMediumMinimumSizeMegabytes)
 					{
-						nullable = mediumUri.MediumMaximumSizeMegabytes;
-						if (nullable.Value <= ChangerMedia.FileMediumMaximumSizeMegabytes)
+						if (mediumUri.MediumMaximumSizeMegabytes.Value <= ChangerMedia.FileMediumMaximumSizeMegabytes)
 						{
 							return null;
 						}
