@@ -418,7 +418,8 @@ namespace Firestreamer.Driver
 					// The numbers shown in the message are the file-size limits, 20 and 8388607
 					// MB.
 					return String.Format(CultureInfo.CurrentCulture,
-						Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeRange"), 20, 0x7fffff);
+						Controller.Resources.GetString("MediaMapEntryValidateMaximumSizeRange"),
+						ChangerMedia.FileMediumMinimumSizeMegabytes, ChangerMedia.FileMediumMaximumSizeMegabytes);
 
 				case MediumUriType.DriveMedia:
 					{
