@@ -33,7 +33,7 @@ namespace Firestreamer.Driver
             get
             {
                 // Keeps the low 16 bits; for 0x00030007 this gives 7.
-                return (((int)_MediumId) & 0xFFFF);
+                return (_MediumId & 0xFFFF);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Firestreamer.Driver
                 // Valid only when the masked high part is positive: 0x00030007 is valid,
                 // 0x00000007 is not, and any value with the top bit set gives a negative result
                 // and counts as invalid.
-                return (((int)_MediumId) & -0x10000) > 0;
+                return (_MediumId & -0x10000) > 0;
             }
         }
 

@@ -127,9 +127,8 @@ namespace Firestreamer.Driver
         {
             StringBuilder lMedia = new StringBuilder();
 
-            MediumUriType lType = _MediumUriType;
             // The type prefix comes first and the name follows directly.
-            lMedia.Append(ChangerMedia.ToMediaMapString(lType, defaultInvalidValues));
+            lMedia.Append(ChangerMedia.ToMediaMapString(_MediumUriType, defaultInvalidValues));
 
             lMedia.Append(_MediumName);
 
