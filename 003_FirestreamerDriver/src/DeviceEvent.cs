@@ -243,7 +243,6 @@ namespace Firestreamer.Driver
         uint ulDeviceId = m_ulDeviceId;
         if (ulDeviceId != 0)
         {
-          ulDeviceId = m_ulDeviceId;
           Int32 driveNo = (int)(ulDeviceId & 0xFFFF);
           if (driveNo == 0)
             source = String.Format(CultureInfo.InvariantCulture, "L{0:D1}", (Int32)ulDeviceId >> 16);
