@@ -736,10 +736,10 @@ namespace Firestreamer.Driver
     /// </summary>
     protected static String FormatMediumSpeed(UInt32 ulSpeed)
     {
-      UInt32 frac = ulSpeed / 10;
-      UInt32 tenths = ulSpeed - frac * 10;
-      return (tenths == 0 ? String.Format(CultureInfo.InvariantCulture, "{0}x", frac)
-                          : String.Format(CultureInfo.InvariantCulture, "{0}.{1}x", frac, tenths));
+      UInt32 whole = ulSpeed / 10;
+      UInt32 tenths = ulSpeed - whole * 10;
+      return (tenths == 0 ? String.Format(CultureInfo.InvariantCulture, "{0}x", whole)
+                          : String.Format(CultureInfo.InvariantCulture, "{0}.{1}x", whole, tenths));
     } // FormatMediumSpeed(speed)
   }
  
