@@ -129,7 +129,7 @@ namespace Firestreamer.Driver
       #region Protected NativeWindow methods
       protected sealed override unsafe void WndProc( ref Message m )
       {
-         Int32 msg = (Int32)m.Msg;
+         Int32 msg = m.Msg;
 
          // Test whether the message is to be handled here instead of in base.WndProc().
          switch ( msg )
