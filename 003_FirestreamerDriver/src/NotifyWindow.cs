@@ -208,10 +208,10 @@ namespace Firestreamer.Driver
       {
          switch ( tEventType )
          {
-            case 0x8000:   // DBT_DEVICEARRIVAL
-            case 0x8002:   // DBT_DEVICEQUERYREMOVEFAILED
-            case 0x8004:   // DBT_DEVICEREMOVECOMPLETE
-            case 0x8006:   // DBT_CUSTOMEVENT
+            case DBT_DEVICEARRIVAL:
+            case DBT_DEVICEQUERYREMOVEFAILED:
+            case DBT_DEVICEREMOVECOMPLETE:
+            case DBT_CUSTOMEVENT:
                // Only these event codes are forwarded; every other DBT_* code is dropped here and
                // still gets the TRUE result from WndProc.
                RepostDeviceChange( tHdr, tEventType );
