@@ -13,19 +13,15 @@ namespace Firestreamer.Driver
     [ProgId("Firestreamer.Version")]
     public sealed class Version
     {
-        /// <summary>
-        /// The fields are never assigned in this class, so a new instance reports 0.0.0 unless they
-        /// are set elsewhere in the class.
-        /// </summary>
-        private short m_usVerH;
-        private short m_usVerL1;
-        private short m_usVerL2;
+        private short m_VersionMajor;
+        private short m_VersionMinorHigh;
+        private short m_VersionMinorLow;
 
         internal Version(short versionMajor, short versionMinorHigh, short versionMinorLow)
         {
-            m_usVerH = versionMajor;
-            m_usVerL1 = versionMinorHigh;
-            m_usVerL2 = versionMinorLow;
+            m_VersionMajor = versionMajor;
+            m_VersionMinorHigh = versionMinorHigh;
+            m_VersionMinorLow = versionMinorLow;
         }
 
         /// <summary>
@@ -35,7 +31,7 @@ namespace Firestreamer.Driver
         {
             get
             {
-                return m_usVerH;
+                return m_VersionMajor;
             }
         }
 
@@ -46,7 +42,7 @@ namespace Firestreamer.Driver
         {
             get
             {
-                return m_usVerL1;
+                return m_VersionMinorHigh;
             }
         }
 
@@ -57,7 +53,7 @@ namespace Firestreamer.Driver
         {
             get
             {
-                return m_usVerL2;
+                return m_VersionMinorLow;
             }
         }
 
@@ -69,7 +65,7 @@ namespace Firestreamer.Driver
         {
             // Invariant culture keeps the dotted form stable across locales, for example
             // "3.12.405", so it can be compared or logged without regional digit formatting.
-            return String.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}", m_usVerH, m_usVerL1, m_usVerL2);
+            return String.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}", m_VersionMajor, m_VersionMinorHigh, m_VersionMinorLow);
         }
     }  
 };
