@@ -44,7 +44,7 @@ namespace Firestreamer.Driver
       /// <remarks>
       /// Unregisters the notification service for devices and Firestreamer device interface changes.
       /// </remarks>
-      private void Dispose_()
+      private void DisposeManagedObjects()
       {
          // Device registrations are closed before the handle is destroyed, so no notification is
          // still tied to a window that is gone.
@@ -307,8 +307,8 @@ namespace Firestreamer.Driver
       /// </summary>
       private void CheckDisposed()
       {
-         // Set only at the end of Dispose_, so a Dispose that throws partway leaves the object
-         // still counted as live.
+         // Set only at the end of DisposeManagedObjects, so a Dispose that throws partway leaves
+         // the object still counted as live.
          if ( m_isDisposed == true )
             throw new ObjectDisposedException( this.GetType().FullName );
       }
@@ -330,7 +330,7 @@ namespace Firestreamer.Driver
          // touch may already have been finalized.
          if ( disposing == true )
          {
-            Dispose_();
+            DisposeManagedObjects();
          }
       }
       #endregion
