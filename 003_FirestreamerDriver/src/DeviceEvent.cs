@@ -191,7 +191,7 @@ namespace Firestreamer.Driver
             return EventLogEntryType.Error;
         }
       } // get
-    } // EventLogEventType
+    } // EventLogEntryType
  
     public String Text
     {
