@@ -10,9 +10,9 @@ namespace Firestreamer.MmcSnapIn {
             : base(true) {
             LanguageIndependentName = "Activity Log";
             DisplayName = Resources.ActivityScopeNodeName;
-            ImageIndex = 5;
-            SelectedImageIndex = 6;
-            HelpTopic = "Firestreamer.chm::/si-activity.htm";
+            ImageIndex = (int)ResourceImageIndex.ActivityScopeNode;
+            SelectedImageIndex = (int)ResourceImageIndex.ActivityScopeNodeSelected;
+            HelpTopic = HelpTopics.ActivityScopeNode;
             FormViewDescription viewDescription = new FormViewDescription {
                 DisplayName = Resources.ActivityScopeNodeName,
                 ViewType = typeof(ActivityView),
@@ -27,7 +27,7 @@ namespace Firestreamer.MmcSnapIn {
 
         public int NodeWeight {
             // Weight is 1000, against 900 for the current state node.
-            get { return 1000; }
+            get { return ScopeNodeWeight.Activity; }
         }
 
         #endregion

@@ -14,9 +14,9 @@ namespace Firestreamer.MmcSnapIn {
             : base(true) {
             LanguageIndependentName = "Current State";
             DisplayName = Resources.CurrentStateScopeNodeName;
-            ImageIndex = 10;
-            SelectedImageIndex = 11;
-            HelpTopic = "Firestreamer.chm::/si-current.htm";
+            ImageIndex = (int)ResourceImageIndex.CurrentStateScopeNode;
+            SelectedImageIndex = (int)ResourceImageIndex.CurrentStateScopeNodeSelected;
+            HelpTopic = HelpTopics.CurrentStateScopeNode;
             // Without the Refresh verb, MMC never calls OnRefresh.
             this.EnabledStandardVerbs = StandardVerbs.Refresh;
             FormViewDescription viewDescription = new FormViewDescription {
@@ -31,7 +31,7 @@ namespace Firestreamer.MmcSnapIn {
         #region INodeWeight Members
 
         public int NodeWeight {
-            get { return 900; }
+            get { return ScopeNodeWeight.CurrentState; }
         }
 
         #endregion

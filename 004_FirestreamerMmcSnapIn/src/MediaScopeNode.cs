@@ -22,10 +22,10 @@ namespace Firestreamer.MmcSnapIn
 
 			// These index into the snap-in image lists, so they depend on the field order of
 			// ResourceImageIndex.
-			ImageIndex = 8;
-			SelectedImageIndex = 9;
+			ImageIndex = (int)ResourceImageIndex.MediaScopeNode;
+			SelectedImageIndex = (int)ResourceImageIndex.MediaScopeNodeSelected;
 
-			HelpTopic = "Firestreamer.chm::/si-media.htm";
+			HelpTopic = HelpTopics.MediaScopeNode;
 
 			FormViewDescription formViewDescription = new FormViewDescription();
 			formViewDescription.DisplayName = Resources.MediaScopeNodeName;
@@ -36,14 +36,14 @@ namespace Firestreamer.MmcSnapIn
 		}
 
 		/// <summary>
-		/// 800 is the ordering key used by AddChildNode. Nodes with lower weights sit above this
+		/// The weight is the ordering key used by AddChildNode. Nodes with lower weights sit above this
 		/// one under the root.
 		/// </summary>
 		public int NodeWeight
 		{
 			get
 			{
-				return 800;
+				return ScopeNodeWeight.Media;
 			}
 		}
 	}
