@@ -38,19 +38,19 @@ namespace Firestreamer.MmcSnapIn
 		{
 			DescriptionBarText = Resources.ActivityViewDescription;
 
-			// Copy-all uses image index 1 and copy-selected uses -1, meaning no image. The last
+			// Copy-all uses the Copy image and copy-selected uses -1, meaning no image. The last
 			// arguments are their distinct tag values.
 			_CopyAllAction = new SyncAction(
 				ControlBase.ResourceManager.GetString("ActivityControlCopyAllActionName"),
 				ControlBase.ResourceManager.GetString("ActivityControlCopyAllActionDescription"),
-				1,
-				800);
+				(int)ResourceImageIndex.ActivityCopyAll,
+				ActionsPaneItemWeight.ActivityCopyAll);
 
 			_CopySelectedAction = new SyncAction(
 				ControlBase.ResourceManager.GetString("ActivityControlCopySelectedActionName"),
 				ControlBase.ResourceManager.GetString("ActivityControlCopySelectedActionDescription"),
-				-1,
-				1000);
+				(int)ResourceImageIndex.ActivityCopySelected,
+				ActionsPaneItemWeight.ActivityCopySelected);
 		}
 
 		protected override void OnInitialize(AsyncStatus status)

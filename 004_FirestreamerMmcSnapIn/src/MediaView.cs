@@ -41,7 +41,7 @@ namespace Firestreamer.MmcSnapIn
                 Resources.MediaViewLoadFromFileActionName,
                 Resources.MediaViewLoadFromFileActionDescription,
                 (int) ResourceImageIndex.Open,
-                /* templateIndex: */ 1000);
+                ActionsPaneItemWeight.MediaLoadFromFile);
 
             this._LoadFromFileAction.Triggered += new Action.ActionEventHandler(this.LoadFromFileAction_Triggered);
 
@@ -50,7 +50,7 @@ namespace Firestreamer.MmcSnapIn
                 Resources.MediaViewUnloadActionName,
                 Resources.MediaViewUnloadActionDescription,
                 (int) ResourceImageIndex.MediaUnload,
-                /* templateIndex: */ 1200);
+                ActionsPaneItemWeight.MediaUnload);
 
             this._UnloadAction.Triggered += new Action.ActionEventHandler(this.UnloadAction_Triggered);
 
@@ -59,7 +59,7 @@ namespace Firestreamer.MmcSnapIn
                 Resources.MediaViewEditActionName,
                 Resources.MediaViewEditActionDescription,
                 (int) ResourceImageIndex.Edit,
-                /* templateIndex: */ 800);
+                ActionsPaneItemWeight.MediaEdit);
 
             this._EditAction.Triggered += new Action.ActionEventHandler(this.EditAction_Triggered);
         }

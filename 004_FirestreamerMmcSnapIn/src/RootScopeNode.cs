@@ -51,11 +51,11 @@ namespace Firestreamer.MmcSnapIn
 
 			#region TaskPad view
 
-            // An image index of -1 gives the Support action no icon, matching
-            // ResourceImageIndex.Support.
+            // ResourceImageIndex.Support is -1, an image index that gives the Support action no
+            // icon.
             SupportAction = new Action(Resources.RootScopeSupportActionName,
                                        Resources.RootScopeSupportActionDescription,
-                                       -1,
+                                       (int)ResourceImageIndex.Support,
                                        ActionsPaneItemWeight.RootSupport);
             SupportAction.Triggered +=
                 new Action.ActionEventHandler(SupportAction_Triggered);
