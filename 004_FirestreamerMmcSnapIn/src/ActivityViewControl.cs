@@ -70,7 +70,7 @@ namespace Firestreamer.MmcSnapIn {
 
         private void ActivityControl_EventIdClicked(object sender, ActivityEventIdClickedEventArgs e) {
             // The event id becomes the anchor inside the messages help page.
-            this.View.SnapIn.ShowHelpTopic("Firestreamer.chm::/messages.htm#" + e.DeviceEventId);
+            this.View.SnapIn.ShowHelpTopic(HelpTopics.Messages + "#" + e.DeviceEventId);
         }
 
         protected override void Dispose(bool disposing) {

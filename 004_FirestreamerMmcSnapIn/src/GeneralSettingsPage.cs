@@ -18,7 +18,7 @@ namespace Firestreamer.MmcSnapIn {
         public GeneralSettingsPage(RootScopeNode scopeNode) {
             _ScopeNode = scopeNode;
             base.Title = Resources.GeneralSettingsPageTitle;
-            base.HelpTopic = "Firestreamer.chm::/form-properties.htm";
+            base.HelpTopic = HelpTopics.GeneralSettingsPage;
             PageControl = new GeneralSettingsPageControl(this);
             Control = PageControl;
         }

@@ -152,17 +152,17 @@ namespace Firestreamer.MmcSnapIn
             MediaMapEditorForm control = new MediaMapEditorForm(this.ViewControl.LibraryNumber, this.IDeviceNotify, waitDialog);
             control.HelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
             {
-                this.SnapIn.ShowHelpTopic("Firestreamer.chm::/form-meditor.htm");
+                this.SnapIn.ShowHelpTopic(HelpTopics.MediaMapEditorForm);
                 hlpevent.Handled = true;
             };
             control.CreateFileMediaHelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
             {
-                this.SnapIn.ShowHelpTopic("Firestreamer.chm::/form-fmedia.htm");
+                this.SnapIn.ShowHelpTopic(HelpTopics.CreateFileMediaForm);
                 hlpevent.Handled = true;
             };
             control.AddDriveMediaMediaHelpRequested += delegate(object _sender, HelpEventArgs hlpevent)
             {
-                this.SnapIn.ShowHelpTopic("Firestreamer.chm::/form-dmedia.htm");
+                this.SnapIn.ShowHelpTopic(HelpTopics.AddDriveMediaForm);
                 hlpevent.Handled = true;
             };
             control.Disposed += delegate(object _sender, EventArgs _e)

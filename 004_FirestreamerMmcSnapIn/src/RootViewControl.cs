@@ -136,7 +136,7 @@ namespace Firestreamer.MmcSnapIn
             sb.Append(Controller.Resources.GetString("FirestreamerUnaccessible"));
             // Reset to the general troubleshooting topic on every call so a previous access-denied
             // topic does not stick.
-            this.ErrorMessageHelpTopic = "Firestreamer.chm::/ts-access.htm";
+            this.ErrorMessageHelpTopic = HelpTopics.DriverInaccessibleGeneric;
 
             // Unlike Initialize, this assumes the snap-in is a FirestreamerSnapIn and throws if it
             // is not.
@@ -160,7 +160,7 @@ namespace Firestreamer.MmcSnapIn
                     if (win32ex.NativeErrorCode == E_ACCESSDENIED)
                     {
                         extraMessage = Resources.FirestreamerUnaccessibleAccessDenied;
-                        this.ErrorMessageHelpTopic = "Firestreamer.chm::/form-permissions.htm";
+                        this.ErrorMessageHelpTopic = HelpTopics.DriverInaccessibleAccessDenied;
                     }
                 }
 
