@@ -14,7 +14,7 @@ namespace Firestreamer.MmcSnapIn
 {
     /// <summary>
     /// Form view for the media page; owns the three actions, whose order in the actions pane comes
-    /// from their template index.
+    /// from their weight.
     /// </summary>
     public class MediaView : Microsoft.ManagementConsole.FormView
     {
@@ -29,8 +29,8 @@ namespace Firestreamer.MmcSnapIn
         public Action EditAction {get {return this._EditAction;}}
 
         /// <summary>
-        /// The template indexes 800, 1000 and 1200 place Edit, Load and Unload in that order when
-        /// MmcUtl inserts them.
+        /// The weights MediaEdit, MediaLoadFromFile and MediaUnload place Edit, Load and Unload in
+        /// that order when MmcUtl inserts them.
         /// </summary>
         public MediaView()
         {

@@ -3,17 +3,17 @@ using System;
 namespace Firestreamer.MmcSnapIn
 {
     /// <summary>
-    /// Helpers for adding and removing actions-pane items kept in template-index order.
+    /// Helpers for adding and removing actions-pane items kept in weight order.
     /// </summary>
     public static class MmcUtl
     {
         /// <summary>
-        /// Inserts the item before the first item with a higher index, or at the end; returns false
+        /// Inserts the item before the first item with a higher weight, or at the end; returns false
         /// if the item is already present. Every item's Tag must be an int or the cast throws.
         /// </summary>
         public static bool AddActionsPaneItem(Microsoft.ManagementConsole.ActionsPaneItemCollection collection, Microsoft.ManagementConsole.ActionsPaneItem item)
         {
-            int itemTemplateIndex = (int) item.Tag;
+            int itemWeight = (int) item.Tag;
             int insertIndex = 0;
             for (;insertIndex < collection.Count;insertIndex++)
             {
@@ -21,8 +21,8 @@ namespace Firestreamer.MmcSnapIn
                 if (object.ReferenceEquals(item, itemAtInsertIndex))
                     return false;
 
-                int tag = (int) itemAtInsertIndex.Tag;
-                if (tag > itemTemplateIndex)
+                int weightAtInsertIndex = (int) itemAtInsertIndex.Tag;
+                if (weightAtInsertIndex > itemWeight)
                     break;
             }
 
