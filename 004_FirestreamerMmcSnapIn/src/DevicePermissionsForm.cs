@@ -50,12 +50,12 @@ namespace Firestreamer.MmcSnapIn {
         }
 
         protected override void OnShown(System.EventArgs e) {
-            Show2(this);
+            ShowSecurityEditor(this);
             // The editor is modal on this form, so Close runs only after it is dismissed.
             this.Close();
         }
 
-        void Show2(IWin32Window owner) {
+        void ShowSecurityEditor(IWin32Window owner) {
             // Reset for each showing, so the inconsistency warning appears at most once per editor
             // session.
             this.InconsistencyChecked = false;
@@ -72,14 +72,14 @@ namespace Firestreamer.MmcSnapIn {
             editor.Show(owner);
         }
 
-        IntPtr PropetySheet;
+        IntPtr PropertySheet;
         IntPtr[] PropertySheetOldIcons = new IntPtr[2];
 
         protected override void OnActivated(EventArgs e) {
             base.OnActivated(e);
             // Activating the hidden form passes focus on to the editor's property sheet.
-            if (!PropetySheet.IsNull()) {
-                Win32Api.SetActiveWindow(PropetySheet);
+            if (!PropertySheet.IsNull()) {
+                Win32Api.SetActiveWindow(PropertySheet);
             }
         }
 
@@ -203,27 +203,27 @@ namespace Firestreamer.MmcSnapIn {
             case Pspcb.SIInitDialog:
                 // Runs once per sheet: it takes the sheet's title and icon and keeps the old icons
                 // for Release.
-                if (PropetySheet.IsNull()) {
-                    PropetySheet = Win32Api.GetParent(e.Hwnd);
-                    Win32Api.SetWindowText(PropetySheet, this.Text);
-                    PropertySheetOldIcons[0] = Win32Api.SendMessage(PropetySheet, WM.SetIcon,
+                if (PropertySheet.IsNull()) {
+                    PropertySheet = Win32Api.GetParent(e.Hwnd);
+                    Win32Api.SetWindowText(PropertySheet, this.Text);
+                    PropertySheetOldIcons[0] = Win32Api.SendMessage(PropertySheet, WM.SetIcon,
                         (IntPtr)IconSmall, this.Icon.Handle);
                     // Reads the big icon and replaces it only if there is one; Release puts it
                     // back under the same test.
-                    PropertySheetOldIcons[1] = Win32Api.SendMessage(PropetySheet, WM.GetIcon,
+                    PropertySheetOldIcons[1] = Win32Api.SendMessage(PropertySheet, WM.GetIcon,
                         (IntPtr)IconBig, IntPtr.Zero);
                     if (!PropertySheetOldIcons[1].IsNull())
-                        Win32Api.SendMessage(PropetySheet, WM.SetIcon, (IntPtr)IconBig, this.Icon.Handle);
+                        Win32Api.SendMessage(PropertySheet, WM.SetIcon, (IntPtr)IconBig, this.Icon.Handle);
                 }
                 break;
             case Pspcb.Release:
-                if (!PropetySheet.IsNull()) {
-                    Win32Api.SendMessage(PropetySheet, WM.SetIcon, (IntPtr)IconSmall, PropertySheetOldIcons[0]);
+                if (!PropertySheet.IsNull()) {
+                    Win32Api.SendMessage(PropertySheet, WM.SetIcon, (IntPtr)IconSmall, PropertySheetOldIcons[0]);
                     if (!PropertySheetOldIcons[1].IsNull())
-                        Win32Api.SendMessage(PropetySheet, WM.SetIcon, (IntPtr)IconBig, PropertySheetOldIcons[1]);
+                        Win32Api.SendMessage(PropertySheet, WM.SetIcon, (IntPtr)IconBig, PropertySheetOldIcons[1]);
                     // Zero marks no sheet, so OnActivated stops forwarding focus and a later
                     // SIInitDialog can take the sheet again.
-                    PropetySheet = IntPtr.Zero;
+                    PropertySheet = IntPtr.Zero;
                 }
                 break;
             }
