@@ -23,10 +23,10 @@ namespace Firestreamer.MmcSnapIn {
 
         void IFormViewControl.Initialize(FormView view) {
             this.View = (ActivityView)view;
-            FirestreamerSnapIn devicesSnapIn = this.View.SnapIn as FirestreamerSnapIn;
+            FirestreamerSnapIn snapIn = this.View.SnapIn as FirestreamerSnapIn;
             // The binding source belongs to the snap-in, so every view shows one shared log. A
             // null from the cast fails here, not later.
-            this.ActivityControl.ActivityBindingSource = devicesSnapIn.ActivityBindingSource;
+            this.ActivityControl.ActivityBindingSource = snapIn.ActivityBindingSource;
         }
 
         protected override void OnLoad(System.EventArgs e) {

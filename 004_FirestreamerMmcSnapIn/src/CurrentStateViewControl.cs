@@ -44,9 +44,9 @@ namespace Firestreamer.MmcSnapIn {
 
         void IFormViewControl.Initialize(FormView view) {
             this.View = (CurrentStateView)view;
-            FirestreamerSnapIn devicesSnapIn = this.View.SnapIn as FirestreamerSnapIn;
-            this.IDeviceNotify = devicesSnapIn;
-            this.LibraryListControl.IDeviceNotify = devicesSnapIn;
+            FirestreamerSnapIn snapIn = this.View.SnapIn as FirestreamerSnapIn;
+            this.IDeviceNotify = snapIn;
+            this.LibraryListControl.IDeviceNotify = snapIn;
         }
 
         protected override void OnLoad(EventArgs e) {

@@ -149,27 +149,27 @@ namespace Firestreamer.MmcSnapIn
 
             // The wait dialog is shared with the editor and disposed when the editor is disposed.
             NWaitDialog waitDialog = new NWaitDialog();
-            MediaMapEditorForm control = new MediaMapEditorForm(this.ViewControl.LibraryNumber, this.IDeviceNotify, waitDialog);
-            control.HelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
+            MediaMapEditorForm editorForm = new MediaMapEditorForm(this.ViewControl.LibraryNumber, this.IDeviceNotify, waitDialog);
+            editorForm.HelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
             {
                 this.SnapIn.ShowHelpTopic(HelpTopics.MediaMapEditorForm);
                 hlpevent.Handled = true;
             };
-            control.CreateFileMediaHelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
+            editorForm.CreateFileMediaHelpRequested += delegate (object _sender, HelpEventArgs hlpevent)
             {
                 this.SnapIn.ShowHelpTopic(HelpTopics.CreateFileMediaForm);
                 hlpevent.Handled = true;
             };
-            control.AddDriveMediaMediaHelpRequested += delegate(object _sender, HelpEventArgs hlpevent)
+            editorForm.AddDriveMediaMediaHelpRequested += delegate(object _sender, HelpEventArgs hlpevent)
             {
                 this.SnapIn.ShowHelpTopic(HelpTopics.AddDriveMediaForm);
                 hlpevent.Handled = true;
             };
-            control.Disposed += delegate(object _sender, EventArgs _e)
+            editorForm.Disposed += delegate(object _sender, EventArgs _e)
             {
                 waitDialog.Dispose();
             };
-            this.SnapIn.Console.Show(control);
+            this.SnapIn.Console.Show(editorForm);
         }
     }
 }

@@ -156,8 +156,8 @@ namespace Firestreamer.MmcSnapIn
                 {
                     // Native Win32 error code 5 is ERROR_ACCESS_DENIED; only this code gets the
                     // permissions hint and help topic.
-                    const int E_ACCESSDENIED = 5;
-                    if (win32ex.NativeErrorCode == E_ACCESSDENIED)
+                    const int ERROR_ACCESS_DENIED = 5;
+                    if (win32ex.NativeErrorCode == ERROR_ACCESS_DENIED)
                     {
                         extraMessage = Resources.FirestreamerUnaccessibleAccessDenied;
                         this.ErrorMessageHelpTopic = HelpTopics.DriverInaccessibleAccessDenied;
