@@ -110,7 +110,7 @@ namespace Firestreamer.MmcSnapIn
             {
                 string error = string.Format(CultureInfo.CurrentCulture, Resources.UnableToLoadMediaFromFile,
                     fileName, this.ViewControl.LibraryNumber, ex.Message);
-                RtlReading.MessageBox((this.ViewControl), error,
+                RtlReading.MessageBox(this.ViewControl, error,
                     Controller.Resources.GetString("LoadMediaDialogTitle"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

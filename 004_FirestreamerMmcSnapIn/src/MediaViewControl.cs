@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Firestreamer.Driver;
 using Controller = Firestreamer.Driver.Controller;
 using Firestreamer.Controls;
-using I18n = Firestreamer.MmcSnapIn.Resources;
 
 namespace Firestreamer.MmcSnapIn
 {
@@ -94,7 +93,7 @@ namespace Firestreamer.MmcSnapIn
                 catch (Exception ex)
                 {
                     // The error shows both the short message and the full exception text.
-                    string error = string.Format(CultureInfo.CurrentCulture, I18n.UnableToObtainInitialMediaMap,
+                    string error = string.Format(CultureInfo.CurrentCulture, Resources.UnableToObtainInitialMediaMap,
                         ex.Message, ex.ToString());
                     this.ErrorProvider.SetError(this.MediaMapLabel, error);
                 }
