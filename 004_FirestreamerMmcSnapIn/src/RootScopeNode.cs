@@ -35,15 +35,15 @@ namespace Firestreamer.MmcSnapIn
 
 
 			// This node has a single Result pane view...
-			FormViewDescription viewDescription1 = new FormViewDescription();
-            viewDescription1.DisplayName = Resources.RootScopeNodeName;
-            viewDescription1.ViewType = typeof(RootView);
+			FormViewDescription viewDescription = new FormViewDescription();
+            viewDescription.DisplayName = Resources.RootScopeNodeName;
+            viewDescription.ViewType = typeof(RootView);
 
             // ...defined by this Windows Form control.
-            viewDescription1.ControlType = typeof(RootViewControl);
+            viewDescription.ControlType = typeof(RootViewControl);
 
 			// Add Result pane view to node.
-			this.ViewDescriptions.Add(viewDescription1);
+			this.ViewDescriptions.Add(viewDescription);
 
 			// Set up which of the Result pane views is the default one
 			// when a user clicks on this node.
