@@ -45,9 +45,10 @@ namespace Firestreamer.MmcSnapIn
             base.OnLoad( e );
 
             // Resize Icon to 48x48
-            Icon icon = new Icon(Controller.InvariantResources.GetObject("ErrorIcon") as Icon, new Size(48, 48));
-            ErrorPictureBox.Image = icon.ToBitmap();
-            icon.Dispose();
+            using (Icon icon = new Icon(Controller.InvariantResources.GetObject("ErrorIcon") as Icon, new Size(48, 48)))
+            {
+                ErrorPictureBox.Image = icon.ToBitmap();
+            }
 
             // The interface version is read once at load; it is not refreshed on later device
             // state changes.
